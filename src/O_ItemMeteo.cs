@@ -1,0 +1,44 @@
+using UnityEngine;
+using DG.Tweening;
+using ZennoVia.EnumList;
+using ZennoVia.EventManager;
+
+/// <summary>
+/// Meteor object for item
+/// </summary>
+public class O_ItemMeteo : MonoBehaviour {
+	Transform trans;
+
+	Vector3 floorPos;
+	float speed;
+
+	float explorePosY;
+
+	/// <summary>
+	/// Init
+	/// </summary>
+	/// <param name="floor">Floor.</param>
+	public void Init(Transform floor) {
+		trans = transform;
+
+		floorPos = floor.position;
+		speed = SettingVar.allMeteoSpeed;
+
+		// Picks an explosion height between 40% and 70% of the screen height.
+		explorePosY = Camera.main.ViewportToWorldPoint (new Vector3 (0, Random.Range (0.4f, 0.7f), 0)).y;
+	}
+
+	void Update() {
+		trans.position += Vector3.down * speed * Time.deltaTime;
+
+		// Explodes once it falls below the chosen height; the explosion is posted 1.3 units above
+		// it.
+		if (trans.position.y < explorePosY) {
+			M_SoundManager.Instance.item_meteor.Play ();
+			M_EventManager.Instance.PostNotification (EVENT_TYPE.SHAKE_CAMERA, this, 0.05f);
+			M_EventManager.Instance.PostNotification (EVENT_TYPE.CREATE_EXPLOSION_ITEM, this, trans.position + new Vector3(0, 1.3f, 0));
+			
+			gameObject.SetActive (false);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+ 
+using Percent;
+using Percent.Badge;
+using Percent.Event;
+using ZennoVia.EnumList;
