@@ -281,6 +281,22 @@ public static class SettingVar
 
 	public static int inAppLevelUpgradeAmount = 5;
 
+	public const string inAppItemNoAds = "eggon_noads";
+	public const string inAppItemDoubleCoin = "eggon_doublecoin";
+	public const string inAppItemUpgradeDragon = "eggon_upgrade_dragon";
+	public const string inAppItem4gradeSword = "eggon_upgrade_4grade_sword";
+	public const string inAppItem5gradeSword = "eggon_upgrade_5grade_sword";
+	public const string inAppItem6gradeSword = "eggon_upgrade_6grade_sword";
+	public const string inAppItem4gradeArrow = "eggon_upgrade_4grade_arrow";
+	public const string inAppItem5gradeArrow = "eggon_upgrade_5grade_arrow";
+	public const string inAppItem6gradeArrow = "eggon_upgrade_6grade_arrow";
+	public const string inAppItem4gradeMagic = "eggon_upgrade_4grade_magic";
+	public const string inAppItem5gradeMagic = "eggon_upgrade_5grade_magic";
+	public const string inAppItem6gradeMagic = "eggon_upgrade_6grade_magic";
+	public const string inAppItem4gradeHeroPackage = "eggon_package_4grade";
+	public const string inAppItem5gradeHeroPackage = "eggon_package_5grade";
+	public const string inAppItem6gradeHeroPackage = "eggon_package_6grade";
+
 	public static int bossStageGap = 5;
 
 	public static int gainItemCoinMultipleValue = 100;

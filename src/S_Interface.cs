@@ -5,11 +5,12 @@ using Boomlagoon.JSON;
 using ZennoVia.EnumList;
 
 /// <summary>
-/// Numbering starts at 1 so values index the SettingVar hero tables directly. There are 18 values,
-/// matching humanCount.
+/// Numbering starts at 1 so values index the SettingVar hero tables directly. There are 18 hero values,
+/// matching humanCount; HORSE (0) is a horse with no rider.
 /// </summary>
 public enum HumanType
 {
+	HORSE = 0,
 	KNIGHT_0 = 1,
 	KNIGHT_1,
 	KNIGHT_2,
@@ -58,7 +59,16 @@ public enum EnemyType
 	BOSS_00,
 	BOSS_01,
 	BOSS_02,
-	BOSS_03
+	BOSS_03,
+	BOSS_wave_1 = ENEMY_01_MIDDLE_LONG,
+	BOSS_wave_2 = ENEMY_02_MIDDLE_RARE,
+	BOSS_wave_4 = ENEMY_04_TOP_LONG,
+	BOSS_wave_5 = ENEMY_05_TOP_RARE,
+	BOSS_wave_6 = ENEMY_06_BOTTOM_SHORT,
+	BOSS_wave_7 = BOSS_00,
+	BOSS_wave_8 = BOSS_01,
+	BOSS_wave_9 = BOSS_02,
+	BOSS_wave_10 = BOSS_03
 }
 
 /// <summary>

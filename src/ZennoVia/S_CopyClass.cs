@@ -17,6 +17,26 @@ namespace ZennoVia
  
 namespace ZennoVia.EnumList
 {
+    /// <summary>Scene build indexes posted with CHANGE_SCENE.</summary>
+    public enum GAME_STATE
+    {
+        IN_GAME = 2
+    }
+
+    /// <summary>Hero grades bought in the store, valued as the HumanType whose heroLevel they raise.</summary>
+    public enum HERO_TYPE
+    {
+        SWORD_4_GRADE = 4,
+        SWORD_5_GRADE = 5,
+        SWORD_6_GRADE = 6,
+        ARROW_4_GRADE = 10,
+        ARROW_5_GRADE = 11,
+        ARROW_6_GRADE = 12,
+        WAND_4_GRADE = 16,
+        WAND_5_GRADE = 17,
+        WAND_6_GRADE = 18
+    }
+
     public enum STATE_TYPE
     {
         GAMEMANAGER_TITLE,
@@ -103,3 +123,8 @@ namespace ZennoVia.EnumList
 		VIDEO_REWARD
     }
 }
+
+// Imported by files of the framework's event, interface and option parts; they declare nothing used here.
+namespace ZennoVia.EventManager { }
+namespace ZennoVia.UserInterface { }
+namespace ZennoVia.Options { }

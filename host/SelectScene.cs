@@ -1,0 +1,10 @@
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>Scene 3: the egg select scene.</summary>
+        static void Select()
+        {
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Each test starts the program as its user does, with its own save file.</summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".prefs");
+
+        protected GameTest()
+        {
+            Environment.SetEnvironmentVariable("GAME_PREFS_FILE", PrefsFile);
+            UM_InAppPurchaseManager.Client.Reset();
+            IronSourceEvents.Reset();
+        }
+
+        protected Game Start(string scene = "Title", float seconds = 1f)
+        {
+            var game = new Game(scene, echo: false);
+            game.Do("wait " + seconds);
+            return game;
+        }
+
+        protected static bool Printed(Game game, string text) => game.Log.Any(l => l != null && l.Contains(text));
+
+        public void Dispose()
+        {
+            Assert.Empty(Engine.Errors);
+            File.Delete(PrefsFile);
+        }
+    }
+}
