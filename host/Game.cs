@@ -79,7 +79,7 @@ namespace Host
         {
             Engine.Output("scene: " + Engine.ActiveScene);
             foreach (Text t in Find<Text>())
-                if (t.isActiveAndEnabled && t.color.a > 0 && t.text.Length > 0) Engine.Output("  " + t.name + ": " + t.text);
+                if (t.isActiveAndEnabled && t.color.a > 0 && t.text.Length > 0) Engine.Output("  " + t.name + ": " + t.text.Replace("\n", " / "));
             foreach (Button b in Find<Button>())
                 if (b.isActiveAndEnabled && !b.interactable) Engine.Output("  (disabled) " + b.name);
             if (MNPopup.Current != null) Engine.Output("  popup: " + MNPopup.Current);

@@ -25,6 +25,8 @@ public class MNPopup
         this.message = message;
     }
 
+    public override string ToString() => title + ": " + message;
+
     public void AddAction(string title, Action callback) { actions.Add((title, callback)); }
 
     public void AddDismissListener(Action callback) { dismissListeners.Add(callback); }
