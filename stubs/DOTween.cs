@@ -87,7 +87,7 @@ namespace DG.Tweening
                 if (t.target is UnityEngine.Object o && o == null) { t.killed = true; continue; }
                 if (!t.playing) continue;
                 try { t.Advance(t.unscaled ? unscaledDeltaTime : deltaTime); }
-                catch (Exception e) { t.killed = true; Console.Error.WriteLine("DOTween: tween on " + t.target + " failed: " + e); }
+                catch (Exception e) { t.killed = true; Engine.Error("DOTween: tween on " + t.target + ": " + e); }
             }
             tweens.RemoveAll(t => t.killed);
         }
