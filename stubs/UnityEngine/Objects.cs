@@ -90,7 +90,8 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (destroyed || value == active) return;
+            if (destroyed) throw new InvalidOperationException("The GameObject '" + name + "' has been destroyed but you are still trying to access it.");
+            if (value == active) return;
             bool before = activeInHierarchy;
             active = value;
             if (Engine.Deferring || before == activeInHierarchy) return;
