@@ -74,12 +74,13 @@ namespace Host
         /// <summary>Every component of type T in the loaded scenes.</summary>
         public static IEnumerable<T> Find<T>() => Engine.Roots.ToArray().SelectMany(r => r.GetComponentsInChildren<T>());
 
-        /// <summary>The active scene, every visible Text, the visible buttons that can't be pressed, and an open popup.</summary>
+        /// <summary>The active scene, every visible Text (active, not transparent, not scaled to nothing), the visible
+        /// buttons that can't be pressed, and an open popup.</summary>
         public void Show()
         {
             Engine.Output("scene: " + Engine.ActiveScene);
             foreach (Text t in Find<Text>())
-                if (t.isActiveAndEnabled && t.color.a > 0 && t.text.Length > 0) Engine.Output("  " + t.name + ": " + t.text.Replace("\n", " / "));
+                if (t.isActiveAndEnabled && t.color.a > 0 && t.text.Length > 0 && t.transform.lossyScale.x * t.transform.lossyScale.y != 0) Engine.Output("  " + t.name + ": " + t.text.Replace("\n", " / "));
             foreach (Button b in Find<Button>())
                 if (b.isActiveAndEnabled && !b.interactable) Engine.Output("  (disabled) " + b.name);
             if (MNPopup.Current != null) Engine.Output("  popup: " + MNPopup.Current);
