@@ -26,11 +26,7 @@ public class M_SelectUIManager : MonoBehaviour {
     SpriteRenderer[] eggImageList;
     public Sprite[] dragonImageList;
     public Camera mainCamera;
-    /// <summary>
-    /// nowEgg is never assigned before Start, so its field default of 0 sends Start down the
-    /// preselected-egg branch.
-    /// </summary>
-    int nowEgg; // -1: 알 미선택 0~ 알 선택
+    int nowEgg = -1; // -1: 알 미선택 0~ 알 선택
 
     //게임 종료 
     public GameObject gameExitPanel;

@@ -34,9 +34,12 @@ namespace Tests
             Game game = Start("Select");
             GameObject[] eggs = Game.Find<M_SelectUIManager>().Single().eggList;
 
-            // nowEgg starts at 0: egg 0 is chosen at 0.4 s, the camera zooms onto it, the others fade and hide.
-            AtCamera(-10, -0.85f, 5);
-            Assert.All(eggs.Skip(1), e => Assert.False(e.activeSelf));
+            // No egg is chosen at the start: a tap at egg 3's screen point chooses it by its tag.
+            AtCamera(0, 0, 9);
+            game.Do("tap 720 360");
+            game.Do("wait 0.5");
+            AtCamera(2, -0.85f, 5);
+            Assert.Equal(new[] { false, false, false, true, false, false }, eggs.Select(e => e.activeSelf));
             Assert.Equal(0f, eggs[1].GetComponent<SpriteRenderer>().color.a);
             game.Do("show");
             Assert.True(Printed(game, "StartText: START"));
@@ -45,17 +48,6 @@ namespace Tests
             game.Do("wait 0.5");
             AtCamera(0, 0, 9);
             Assert.All(eggs, e => Assert.True(e.activeSelf && e.GetComponent<SpriteRenderer>().color.a == 1));
-
-            // The preselected start turned every egg collider off and nothing turns them on: a tap hits nothing.
-            game.Do("tap 560 360");
-            game.Do("wait 0.5");
-            AtCamera(0, 0, 9);
-            // With egg 3's collider on again, a tap at its screen point chooses it by its tag.
-            eggs[3].GetComponent<CircleCollider2D>().enabled = true;
-            game.Do("tap 720 360");
-            game.Do("wait 0.5");
-            AtCamera(2, -0.85f, 5);
-            Assert.Equal(new[] { false, false, false, true, false, false }, eggs.Select(e => e.activeSelf));
 
             M_SelectUIManager select = Game.Find<M_SelectUIManager>().Single();
             game.Do("key escape");
