@@ -32,8 +32,7 @@ public class O_Castle : MonoBehaviour {
     public void OnEvent(EnumList.EVENT_TYPE eventType, Component sender, object param = null) {
         switch (eventType) {
             case EnumList.EVENT_TYPE.HIT_EGG:
-                // HIT_EGG and EGG_HEAL_ITEM payloads must be boxed ints. O_Bullet posts a float,
-                // which would throw at this cast.
+                // HIT_EGG and EGG_HEAL_ITEM payloads must be boxed ints.
                 OnHitEgg((int)param);
                 break;
             case EnumList.EVENT_TYPE.STAGE_START:

@@ -530,7 +530,7 @@ public class O_GameFlow : MonoBehaviour
                     tmpInitPos, floorTrans.position,
                     13f, 1f,
                     CalculateHp(3) * 20, CalculateAttack(2) * 4, bossHpBar, true);
-                enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
+                enemyList.Add(bossObject[0].transform.GetChild(0).GetComponent<IEnemy>());
                 break;
             } 
             
@@ -544,7 +544,7 @@ public class O_GameFlow : MonoBehaviour
                     tmpInitPos, floorTrans.position,
                     13f, 1f,
                     CalculateHp(3) * 20, CalculateAttack(2) * 4, bossHpBar, true);
-                enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
+                enemyList.Add(bossObject[1].transform.GetChild(0).GetComponent<IEnemy>());
                 break;
             }
             
@@ -558,7 +558,7 @@ public class O_GameFlow : MonoBehaviour
                     tmpInitPos, floorTrans.position,
                     13f, 1f,
                     CalculateHp(3) * 20, CalculateAttack(2) * 4, bossHpBar, true);
-                enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
+                enemyList.Add(bossObject[2].transform.GetChild(0).GetComponent<IEnemy>());
                 break;
             }
             
@@ -572,7 +572,7 @@ public class O_GameFlow : MonoBehaviour
                     tmpInitPos, floorTrans.position,
                     13f, 1f,
                     CalculateHp(3) * 20, CalculateAttack(2) * 4, bossHpBar, true);
-                enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
+                enemyList.Add(bossObject[3].transform.GetChild(0).GetComponent<IEnemy>());
                 break;
             }
         }

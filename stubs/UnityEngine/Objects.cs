@@ -29,6 +29,14 @@ namespace UnityEngine
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go) go.transform.root.gameObject.persistent = true;
         }
+
+        /// <summary>The first active and enabled behaviour of type T in the loaded scenes, or null.</summary>
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            foreach (MonoBehaviour mb in Engine.behaviours)
+                if (mb is T found && !mb.destroyed && mb.isActiveAndEnabled) return found;
+            return null;
+        }
     }
 
     [AttributeUsage(AttributeTargets.All)]
@@ -230,6 +238,7 @@ namespace UnityEngine
             if (wasActive) gameObject.Deactivate(); else gameObject.Activate();
         }
 
+        public int GetSiblingIndex() => parentT == null ? Engine.roots.IndexOf(gameObject) : parentT.children.IndexOf(this);
         public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
         public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
 
