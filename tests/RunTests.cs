@@ -1,0 +1,215 @@
+using System;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZennoVia.EnumList;
+
+namespace Tests
+{
+    /// <summary>Jobs 19-24: a run, from the title's start button, with heroes seated in the store.</summary>
+    public class RunTests : GameTest
+    {
+        /// <summary>Title → in-game scene, seats the heroes on seats 1.. (pick, enter the seat, release), presses
+        /// start and closes the first-run help. Saved values given as (event, value) are written first.</summary>
+        Game Run(bool normal, int[] heroes, params (EVENT_TYPE type, object value)[] saved)
+        {
+            Game game = Start();
+            foreach (var s in saved) M_EventManager.Instance.PostNotification(s.type, null, s.value);
+            game.Do("press M_TitleUIManager.ClickStart " + normal.ToString().ToLowerInvariant());
+            game.Do("wait 3");
+            for (int i = 0; i < heroes.Length; i++)
+            {
+                game.Do("press M_InGameUIManager.ClickPickHuman " + heroes[i]);
+                game.Do("press M_InGameUIManager.EnterHumanInDragon " + (i + 1));
+                game.Do("press M_InGameUIManager.ClickPickHuman 0");
+            }
+            game.Do("press M_InGameUIManager.ClickStart");
+            game.Do("wait 3");
+            game.Do("press M_InGameUIManager.ActiveControlInGameTutorialPanel false");
+            game.Do("wait 3");
+            return game;
+        }
+
+        static (EVENT_TYPE, object) Level(int hero, int level) => (EVENT_TYPE.UPDATE_DB_HERO_LEVEL, new KeyValue(hero, level));
+
+        static string Text(string name) => Game.Find<Text>().Last(t => t.name == name && t.isActiveAndEnabled).text;
+
+        static bool Until(Game game, Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds && !done(); t += 0.1f) game.Do("wait 0.1");
+            return done();
+        }
+
+        static T The<T>() => Game.Find<T>().First();
+
+        static O_Human SeatedHero() => Game.Find<O_Human>().First(h => h.isActiveAndEnabled && h.transform.parent.GetComponent<O_DragonBody>() != null);
+
+        static IEnemy[] Spawned() => Game.Find<IEnemy>().Where(e => e.maxHp > 0).ToArray();
+
+        [Fact]
+        public void SteeringTurnsTheHeadReleaseBoostsAndTheEdgeTurnsItBack()
+        {
+            Game game = Run(true, new[] { 1 });
+            O_DragonTmp dragon = The<O_DragonTmp>();
+            Transform head = dragon.bodyParts[0];
+
+            game.Do("touch 640 360");
+            game.Do("drag 900 360");
+            game.Do("wait 1");
+            Assert.True(head.up.x > 0.9f);
+
+            game.Do("wait 5");
+            float x = Camera.main.WorldToViewportPoint(head.position).x;
+            Assert.InRange(x, 0f, 1.01f);
+            Assert.True(Vector3.Distance(dragon.bodyParts[1].position, head.position) < 2);
+
+            game.Do("release");
+            Assert.True(dragon.boostEffectImage.activeSelf);
+            game.Do("wait 1");
+            Assert.False(dragon.boostEffectImage.activeSelf);
+        }
+
+        [Fact]
+        public void HeroesAttackOnTheirCoolTimeAndKillEnemiesForCoinsAndWaveProgress()
+        {
+            Game game = Run(true, new[] { 1, 7 });
+            Assert.Equal(SettingVar.coolTimeKnight0, SeatedHero().coolTime);
+
+            game.Do("wait 12");
+            Assert.True(M_DataManager.Instance.dbUser.nowCoin > 0);
+            Assert.Matches("^[1-9][0-9]* / 10$", Text("Kills"));
+        }
+
+        [Fact]
+        public void EnemiesShootAndBombTheEggUntilGameOverAndTheRewardVideoPaysTheRunAgain()
+        {
+            Game game = Run(true, new[] { 1 });
+            Assert.True(Until(game, () => Printed(game, "IronSource: show interstitial"), 120));
+            Assert.Equal("STAGE 1", Text("ResultWave"));
+            Assert.StartsWith("HP: 0 /", Text("EggHp"));
+            int coins = int.Parse(Text("Coins"));
+
+            game.Do("press M_InGameUIManager.ClickRewardAd");
+            game.Do("wait 2");
+            Assert.True(Printed(game, "RewardedVideoAdOpenedEvent"));
+            Assert.Equal(2 * coins, int.Parse(Text("Coins")));
+        }
+
+        [Fact]
+        public void EnemyShotsCarryTheirPowerToTheHeroAndTheEgg()
+        {
+            Game game = Run(false, new[] { 1 }, (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000));
+            Assert.True(Until(game, () => Game.Find<O_Arrow>().Any(a => a.isActiveAndEnabled), 60));
+            O_Arrow arrow = Game.Find<O_Arrow>().First(a => a.isActiveAndEnabled);
+            Assert.Contains(arrow.power, Spawned().Select(e => e.power));
+        }
+
+        [Fact]
+        public void AHeroKilledComesBackOnAHorseAfterTheRespawnTimeAndTheHeadPicksItUp()
+        {
+            Game game = Run(true, new[] { 7 });
+            O_Human hero = SeatedHero();
+            hero.Damage(hero.maxHp);
+            game.Do("wait 0.1");
+            Assert.False(hero.gameObject.activeSelf);
+            Assert.Contains(Game.Find<O_HeroDieObject>(), d => d.isActiveAndEnabled);
+            Assert.True(Game.Find<O_RespawnIcon>().Single(i => i.isActiveAndEnabled).heroIndex == 7);
+
+            game.Do("wait " + (SettingVar.heroRespawnTime - 0.5f));
+            Assert.DoesNotContain(Game.Find<O_Horse>(), h => h.isActiveAndEnabled);
+            game.Do("wait 1");
+            O_Horse horse = Game.Find<O_Horse>().Single(h => h.isActiveAndEnabled);
+            Assert.Equal(HumanType.HUNTER_0, horse.type);
+
+            Assert.True(Until(game, () => horse.nowHero.hp > 0 && horse.nowHero.hp == horse.nowHero.maxHp, 5));
+            The<O_DragonTmp>().bodyParts[0].position = horse.transform.position;
+            game.Do("wait 0.1");
+            Assert.True(hero.gameObject.activeSelf);
+            Assert.Equal(horse.nowHero.hp, hero.hp);
+        }
+
+        [Fact]
+        public void EachItemTakesEffectWhenTheHeadTouchesIt()
+        {
+            Game game = Run(true, new[] { 7 });
+            O_GameFlow flow = The<O_GameFlow>();
+            O_DragonTmp dragon = The<O_DragonTmp>();
+            O_Castle castle = The<O_Castle>();
+            castle.hpGaugeValue = 50;
+            int coins = M_DataManager.Instance.dbUser.nowCoin;
+
+            foreach (ItemType item in new[] { ItemType.ITEM_0_SHIELD, ItemType.ITEM_1_LASER, ItemType.ITEM_2_FIRE, ItemType.ITEM_3_ALL, ItemType.ITEM_6_EGG_HEAL, ItemType.ITEM_7_COIN })
+            {
+                flow.itemPool[(int)item].TryGetNextObject(new Vector3(0, 2, 0), Quaternion.identity, out GameObject got);
+                game.Do("wait 0.3");
+                dragon.bodyParts[0].position = got.transform.GetChild(1).position;
+                game.Do("wait 0.1");
+            }
+
+            Assert.True(flow.shieldObject.gameObject.activeSelf);
+            Assert.Contains(Game.Find<O_ItemFire>(), f => f.isActiveAndEnabled);
+            Assert.True(Until(game, () => dragon.laserObject.GetComponent<BoxCollider2D>().enabled, 3));
+            Assert.True(Until(game, () => Game.Find<O_ExplosionItemMeteo>().Any(e => e.isActiveAndEnabled), 3));
+            Assert.True(castle.hpGaugeValue > 50);
+            Assert.True(Until(game, () => M_DataManager.Instance.dbUser.nowCoin >= coins + SettingVar.gainItemCoinMultipleValue, 1));
+        }
+
+        [Fact]
+        public void AWavesKillsBringItsBossWhoseDeathStartsTheNextWave()
+        {
+            Game game = Run(true, new[] { 7 }, Level(7, 200));
+            Assert.True(Until(game, () => Spawned().Any(e => e.isBoss), 60));
+            Assert.Equal(EnemyType.ENEMY_01_MIDDLE_LONG, Spawned().Single(e => e.isBoss).enemyType);
+            Assert.Equal("BOSS", Text("WaveBarBoss"));
+
+            Assert.True(Until(game, () => Text("Wave") == "WAVE 2", 60));
+            Assert.Equal(2, M_DataManager.Instance.dbUser.bestWave);
+            Assert.Equal("0 / 10", Text("Kills"));
+        }
+
+        [Fact]
+        public void Stage20sBossClearsNormalModeAndUnlocksHardMode()
+        {
+            int[] heroes = { 1, 7, 13, 2, 8, 3, 9, 4 };
+            var saved = heroes.Select(h => Level(h, 2000)).Append((EVENT_TYPE.UPDATE_DB_DRAGON_LEVEL, 6))
+                .Append((EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 10000)).Append((EVENT_TYPE.UPDATE_DB_BEST_WAVE, 40)).ToArray();
+            Game game = Run(true, heroes, saved);
+            Assert.True(Until(game, () => Text("Wave") == "WAVE 20", 600));
+            Assert.True(Until(game, () => M_DataManager.Instance.dbUser.isNormalClear, 300));
+            Assert.Contains(Game.Find<O_BossDragon>(), b => b.enemyType == EnemyType.BOSS_01);
+            game.Do("wait 2");
+            Assert.True(Printed(game, "achievement_clear_normal_mode"));
+        }
+
+        [Fact]
+        public void EnemyHpAndAttackGrowWithTheStageAndDoubleInHardMode()
+        {
+            Run(true, new[] { 1 }).Do("wait 10");
+            Assert.All(Spawned(), e => Assert.Equal((EnemyType.ENEMY_00_MIDDLE_SHORT, 20, 10), (e.enemyType, e.maxHp, e.power)));
+
+            Run(false, new[] { 1 }).Do("wait 15");
+            var stage21 = new[] { (4640, 176), (5564, 88), (6488, 120), (4640, 176), (4640, 88), (6488, 104), (5564, 88) };
+            Assert.All(Spawned(), e => Assert.Equal(stage21[(int)e.enemyType], (e.maxHp, e.power)));
+        }
+
+        [Fact]
+        public void AKillPaysTheEnemysBasePlusFivePerStage()
+        {
+            Game game = Run(true, new[] { 1 });
+            Assert.True(Until(game, () => Text("Kills") == "1 / 10", 30));
+            game.Do("wait 1");
+            Assert.Equal(SettingVar.gainEnemyCoin[0] + 5, int.Parse(Text("Coins")));
+        }
+
+        [Fact]
+        public void AHitTakesTheHerosStartDamagePlusItsRisePerLevel()
+        {
+            Game game = Run(true, new[] { 13 }, Level(13, 4));
+            IEnemy enemy = null;
+            Assert.True(Until(game, () => (enemy = Spawned().FirstOrDefault(e => e.hp < e.maxHp)) != null, 20));
+            Assert.Equal(enemy.maxHp - (15 + 3 * 3), enemy.hp);
+        }
+    }
+}
