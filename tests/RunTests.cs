@@ -38,7 +38,7 @@ namespace Tests
 
         static bool Until(Game game, Func<bool> done, float seconds)
         {
-            for (float t = 0; t < seconds && !done(); t += 0.1f) game.Do("wait 0.1");
+            for (int frame = 0; frame < seconds * 60 && !done(); frame++) game.Do("wait 0.017");
             return done();
         }
 
@@ -72,14 +72,19 @@ namespace Tests
         }
 
         [Fact]
-        public void HeroesAttackOnTheirCoolTimeAndKillEnemiesForCoinsAndWaveProgress()
+        public void EachHeroAttacksByItsTypeOnItsCoolTimeAndKillsEnemiesForCoinsAndWaveProgress()
         {
-            Game game = Run(true, new[] { 1, 7 });
-            Assert.Equal(SettingVar.coolTimeKnight0, SeatedHero().coolTime);
+            Game game = Run(true, new[] { 1, 8, 13, 14, 15, 16, 17 }, (EVENT_TYPE.UPDATE_DB_DRAGON_LEVEL, 6), (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000));
+            Assert.Equal(SettingVar.coolTimeMagician2, Game.Find<O_Human>().Single(h => h.isActiveAndEnabled && h.type == HumanType.MAGICIAN_2).coolTime);
 
-            game.Do("wait 12");
-            Assert.True(M_DataManager.Instance.dbUser.nowCoin > 0);
-            Assert.Matches("^[1-9][0-9]* / 10$", Text("Kills"));
+            Assert.True(Until(game, () => Game.Find<O_HeroArrow>().Any(a => a.isActiveAndEnabled), 5));
+            Assert.True(Until(game, () => M_DataManager.Instance.dbUser.nowCoin > 0 && Text("Kills") != "0 / 10", 10));
+            Assert.True(Until(game, () => Game.Find<O_Fire>().Any(a => a.isActiveAndEnabled), 5));
+            Assert.True(Until(game, () => Game.Find<O_MagicBall>().Any(a => a.isActiveAndEnabled), 5));
+            Assert.True(Until(game, () => Game.Find<O_HeroMine>().Any(a => a.isActiveAndEnabled), 5));
+            Assert.True(Until(game, () => Spawned().Any(e => e.thunder.activeSelf), 5));
+            Assert.True(Until(game, () => Game.Find<O_ExplosionHeroMeteo>().Any(a => a.isActiveAndEnabled), 10));
+            Assert.True(Until(game, () => Game.Find<O_BlackHole>().Any(a => a.isActiveAndEnabled), 30));
         }
 
         [Fact]
@@ -179,8 +184,13 @@ namespace Tests
             Assert.True(Until(game, () => Text("Wave") == "WAVE 20", 600));
             Assert.True(Until(game, () => M_DataManager.Instance.dbUser.isNormalClear, 300));
             Assert.Contains(Game.Find<O_BossDragon>(), b => b.enemyType == EnemyType.BOSS_01);
-            game.Do("wait 2");
+            Assert.Equal("BACK_GROUND_BOSS", The<O_BackGround>().GetComponent<SpriteRenderer>().sprite.name);
             Assert.True(Printed(game, "achievement_clear_normal_mode"));
+
+            game.Do("wait 3");
+            game.Do("press M_InGameUIManager.ClickTitle");
+            game.Do("wait 2");
+            Assert.False(The<M_TitleUIManager>().lockImage.activeSelf);
         }
 
         [Fact]
