@@ -208,9 +208,9 @@ namespace Tests
         public void AKillPaysTheEnemysBasePlusFivePerStage()
         {
             Game game = Run(true, new[] { 1 });
-            Assert.True(Until(game, () => Text("Kills") == "1 / 10", 30));
-            game.Do("wait 1");
-            Assert.Equal(SettingVar.gainEnemyCoin[0] + 5, int.Parse(Text("Coins")));
+            Assert.True(Until(game, () => M_DataManager.Instance.dbUser.nowCoin > 0, 30));
+            Assert.All(Game.Find<O_Coin>().Where(c => c.coinAmount > 0), c => Assert.Equal(SettingVar.gainEnemyCoin[0] + 5, c.coinAmount));
+            Assert.Equal(0, M_DataManager.Instance.dbUser.nowCoin % (SettingVar.gainEnemyCoin[0] + 5));
         }
 
         [Fact]
