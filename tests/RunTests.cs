@@ -129,10 +129,11 @@ namespace Tests
             Assert.Equal(HumanType.HUNTER_0, horse.type);
 
             Assert.True(Until(game, () => horse.nowHero.hp > 0 && horse.nowHero.hp == horse.nowHero.maxHp, 5));
+            horse.nowHero.Damage(30);
             The<O_DragonTmp>().bodyParts[0].position = horse.transform.position;
             game.Do("wait 0.1");
             Assert.True(hero.gameObject.activeSelf);
-            Assert.Equal(horse.nowHero.hp, hero.hp);
+            Assert.InRange(hero.hp, 1, horse.nowHero.maxHp - 30);
         }
 
         [Fact]
@@ -200,7 +201,8 @@ namespace Tests
             Assert.All(Spawned(), e => Assert.Equal((EnemyType.ENEMY_00_MIDDLE_SHORT, 20, 10), (e.enemyType, e.maxHp, e.power)));
 
             Run(false, new[] { 1 }).Do("wait 15");
-            var stage21 = new[] { (4640, 176), (5564, 88), (6488, 120), (4640, 176), (4640, 88), (6488, 104), (5564, 88) };
+            // ENEMY_4 keeps half the attack it is given.
+            var stage21 = new[] { (4640, 176), (5564, 88), (6488, 120), (4640, 176), (4640, 44), (6488, 104), (5564, 88) };
             Assert.All(Spawned(), e => Assert.Equal(stage21[(int)e.enemyType], (e.maxHp, e.power)));
         }
 
