@@ -83,8 +83,7 @@ namespace UnityEngine
     {
         readonly List<Vector3> points = new List<Vector3>();
         public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetWidth(float start, float end) { startWidth = start; }
         public void SetPosition(int index, Vector3 position)
         {
             while (points.Count <= index) points.Add(Vector3.zero);

@@ -68,7 +68,6 @@ namespace UnityEngine
     {
         public float z;
         public static Quaternion identity => new Quaternion();
-        public static Quaternion Euler(float x, float y, float z) => new Quaternion { z = z };
         public Vector3 eulerAngles => new Vector3(0, 0, (z % 360f + 360f) % 360f);
     }
 
@@ -101,9 +100,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        /// <summary>Makes the sequence repeatable (the host and tests may call it).</summary>
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     }
