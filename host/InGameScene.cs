@@ -85,10 +85,7 @@ namespace Host
         {
             GameObject go = Obj("Dragon");
             O_DragonTmp dragon = Add<O_DragonTmp>(go);
-            EZObjectPool parts = Add<EZObjectPool>(go);
-            parts.Template = () => { using (Engine.Defer()) return DragonPart(); };
-            parts.PoolSize = 10;
-            dragon.dragonPartPool = parts;
+            dragon.dragonPartPool = Pool(go, DragonPart, 10);
             dragon.heroHpBarPool = heroHpBars;
             dragon.floor = floor;
             dragon.noHasNoAdsDragonPivot = topLimit;
