@@ -63,9 +63,25 @@ namespace Host
             MonoBehaviour target = Find<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == cm[0] && b.isActiveAndEnabled);
             MethodInfo method = target?.GetType().GetMethods().FirstOrDefault(m => m.Name == cm[1] && m.GetParameters().Length == (w.Length > 1 ? 1 : 0));
             if (method == null) { Engine.Output("nothing to press: " + arg); return; }
+            string refused = Find<Pressable>().Select(p => p.Refusal(string.Join(" ", w))).FirstOrDefault(r => r != null);
+            if (refused != null) { Engine.Output("not pressed: " + refused); return; }
             object[] args = w.Length > 1 ? new[] { Convert(w[1], method.GetParameters()[0].ParameterType) } : null;
             try { method.Invoke(target, args); }
             catch (TargetInvocationException e) { Engine.Output("ERROR " + e.InnerException); Engine.Errors.Add(e.InnerException.ToString()); }
+        }
+
+        /// <summary>The control that stands for a press ("Component.Method argument"), and the lock over it.</summary>
+        public class Pressable : MonoBehaviour
+        {
+            public string Press;
+            public Behaviour Control;
+            public GameObject Cover;
+
+            public string Refusal(string press) =>
+                !string.Equals(press, Press, StringComparison.OrdinalIgnoreCase) ? null
+                : !Control.isActiveAndEnabled ? Control.name + " is inactive or disabled"
+                : Control is Button b && !b.interactable ? Control.name + " is not interactable"
+                : Cover != null && Cover.activeInHierarchy ? Control.name + " is under " + Cover.name : null;
         }
 
         static object Convert(string value, Type type) =>

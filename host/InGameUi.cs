@@ -120,10 +120,12 @@ namespace Host
             ui.dragonLevelText = Label("DragonLevel", dragonBox, "", 0, 50);
             ui.dragonSocketText = Label("DragonSeats", dragonBox, "", 0, 20);
             ui.dragonUpgradeButton = UpgradeButton("Dragon", dragonBox, out ui.dragonUpgradeCoinText);
+            Gate(ui.dragonUpgradeButton, "M_InGameUIManager.ClickDragonUpgrade");
             Transform castleBox = ui.tutorialStorePanelCastleUpgradePanel = Image("CastleUpgrade", ui.dragonSelectPanel.transform, 200, 0).transform;
             ui.castleLevelText = Label("EggLevel", castleBox, "", 0, 50);
             ui.castleHpText = Label("EggMaxHp", castleBox, "", 0, 20);
             ui.castleUpgradeButton = UpgradeButton("Egg", castleBox, out ui.castleUpgradeCoinText);
+            Gate(ui.castleUpgradeButton, "M_InGameUIManager.ClickCastleUpgrade");
 
             InAppPanel(ui, select);
             ui.storeRestore = Button("StoreRestore", select, 300, 300).transform;
@@ -165,18 +167,20 @@ namespace Host
             string n = ((HumanType)hero).ToString();
             Transform entry = Image(n, list, 200 * ((i - 1) / 3) - 500, 200 - 150 * ((i - 1) % 3)).transform;
             Transform portrait = Image(n + " portrait", entry).transform;
-            Add<EventTrigger>(portrait.gameObject);
+            EventTrigger trigger = Add<EventTrigger>(portrait.gameObject);
             Image(n + " frame", portrait);
             Label(n + " on dragon", portrait, "ON DRAGON", 0, 40).gameObject.SetActive(false);
             Label(n + " level", Ui(n + " level box", portrait, -40, -40).transform);
             if (i > 2) Label(n + " new", portrait, "NEW", 40, 40);
-            Transform button = Button(n + " upgrade", entry, 0, -60).transform;
+            Button upgrade = Button(n + " upgrade", entry, 0, -60);
+            Gate(upgrade, "M_InGameUIManager.ClickUpgradeHero " + hero);
+            Transform button = upgrade.transform;
             Label(n + " price", Image(n + " coin", button, -20, 0).transform);
             Label(n + " buy", button, "", 20, 0);
             Transform stats = Ui(n + " stats", entry, 60, 0).transform;
             Label(n + " hp", stats);
             Label(n + " attack", stats, "", 0, 20);
-            if (i > 2) Label(n + " lock", entry, "LOCKED");
+            Gate(trigger, "M_InGameUIManager.ClickPickHuman " + hero, i > 2 ? Label(n + " lock", entry, "LOCKED").gameObject : null);
         }
 
         /// <summary>An upgrade button: child 0 its caption, child 1 the coin image holding the price text.</summary>
@@ -194,6 +198,7 @@ namespace Host
             Transform p = ui.inAppSelectPanel.transform;
             ui.doubleCoinSoldOutPanel = Label("DoubleCoinSoldOut", p, "SOLD OUT", 0, 200).gameObject;
             ui.dragonInAppUpgradeButton = Button("DragonInAppUpgrade", p, 0, 150);
+            Gate(ui.dragonInAppUpgradeButton, "M_InGameUIManager.ClickBuyProduct " + SettingVar.inAppItemUpgradeDragon);
             Label("DragonInAppBuy", ui.dragonInAppUpgradeButton.transform, "BUY");
             Label("DragonInAppFull", ui.dragonInAppUpgradeButton.transform, "SOLD OUT");
             ui.DragonUpgradeLevelText = Label("DragonInAppLevel", p, "", 0, 120);

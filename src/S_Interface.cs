@@ -45,7 +45,8 @@ public enum DragonType
 
 /// <summary>
 /// The first seven values are regular enemies, matching enemyCount and the waveLeveling columns.
-/// The last four are bosses. gainEnemyCoin depends on this order.
+/// The next four (BOSS_00 to BOSS_03) are bosses; each BOSS_wave_N after them names wave N's boss by an
+/// earlier value. gainEnemyCoin depends on this order.
 /// </summary>
 public enum EnemyType
 {

@@ -12,6 +12,8 @@ namespace Tests
         Game InGame(bool normal = true)
         {
             Game game = Start();
+            // Hard mode opens once normal mode is cleared.
+            if (!normal) { M_EventManager.Instance.PostNotification(ZennoVia.EnumList.EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true); game = Start(); }
             Do(game, "press M_TitleUIManager.ClickStart " + normal, "wait 2");
             return game;
         }
@@ -80,10 +82,10 @@ namespace Tests
         public void Upgrades_PayCoinsRaiseLevelsRebuildTheDragonAndAreSaved()
         {
             Game game = Store();
-            Do(game, "press M_InGameUIManager.TmpCoinUp 2000", "press M_InGameUIManager.ClickUpgradeHero 1",
-                "press M_InGameUIManager.ClickDragonUpgrade", "press M_InGameUIManager.ClickCastleUpgrade", "wait 1");
+            Do(game, "press M_InGameUIManager.TmpCoinUp 2000", "press M_InGameUIManager.ClickUpgradeHero 1", "wait 1");
             Assert.Contains("KNIGHT_0 level: 2", Show(game));
-            game.Do("press M_InGameUIManager.ToggleActive true");
+            Do(game, "press M_InGameUIManager.ToggleActive true", "press M_InGameUIManager.ClickDragonUpgrade",
+                "press M_InGameUIManager.ClickCastleUpgrade", "wait 1");
             string shown = Show(game);
             Assert.Contains("Coins: 700", shown);
             Assert.Contains("DragonSeats: 3", shown);
@@ -105,6 +107,13 @@ namespace Tests
             Assert.Contains("KNIGHT_0 price: 116", shown);
             Assert.Contains("MAGICIAN_2 price: 11664", shown);
             Assert.Contains("(disabled) KNIGHT_0 upgrade", shown);
+
+            // The dragon upgrade takes its price unchecked: its disabled button is the gate.
+            Do(game, "press M_InGameUIManager.ToggleActive true", "press M_InGameUIManager.ClickDragonUpgrade", "wait 1");
+            shown = Show(game);
+            Assert.Contains("(disabled) DragonUpgradeButton", shown);
+            Assert.Contains("Coins: 92", shown);
+            Assert.Contains("DragonSeats: 2", shown);
         }
 
         [Fact]
@@ -121,6 +130,11 @@ namespace Tests
             Assert.False(Rides(1, 1));
             Assert.DoesNotContain("KNIGHT_0 on dragon", Show(game));
             Assert.True(Saved("nowHeroIndex1=0") && Saved("nowHeroIndex2=7"));
+
+            Assert.Contains("MAGICIAN_0 lock: LOCKED", Show(game));
+            Seat(game, 13, 1);
+            Assert.False(Rides(1, 13));
+            Assert.True(Saved("nowHeroIndex1=0"));
         }
 
         [Fact]
@@ -167,7 +181,7 @@ namespace Tests
             Assert.DoesNotContain("NoOneText", Show(game));
 
             Seat(game, 1, 1);
-            Do(game, "press M_InGameUIManager.TmpCoinUp 200", "press M_InGameUIManager.ClickCastleUpgrade",
+            Do(game, "press M_InGameUIManager.TmpCoinUp 200", "press M_InGameUIManager.ToggleActive true", "press M_InGameUIManager.ClickCastleUpgrade",
                 "press M_InGameUIManager.ClickStart", "wait 3.5", "press M_InGameUIManager.ActiveControlInGameTutorialPanel false", "wait 4");
             string shown = Show(game);
             Assert.Contains("Wave: WAVE 1", shown);

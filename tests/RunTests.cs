@@ -17,6 +17,8 @@ namespace Tests
         {
             Game game = Start();
             foreach (var s in saved) M_EventManager.Instance.PostNotification(s.type, null, s.value);
+            // Hard mode opens once normal mode is cleared.
+            if (!normal) { M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true); game = Start(); }
             game.Do("press M_TitleUIManager.ClickStart " + normal.ToString().ToLowerInvariant());
             game.Do("wait 3");
             for (int i = 0; i < heroes.Length; i++)
@@ -74,7 +76,7 @@ namespace Tests
         [Fact]
         public void EachHeroAttacksByItsTypeOnItsCoolTimeAndKillsEnemiesForCoinsAndWaveProgress()
         {
-            Game game = Run(true, new[] { 1, 8, 13, 14, 15, 16, 17 }, (EVENT_TYPE.UPDATE_DB_DRAGON_LEVEL, 6), (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000));
+            Game game = Run(true, new[] { 1, 8, 13, 14, 15, 16, 17 }, (EVENT_TYPE.UPDATE_DB_DRAGON_LEVEL, 6), (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000), (EVENT_TYPE.UPDATE_DB_BEST_WAVE, 17));
             Assert.Equal(SettingVar.coolTimeMagician2, Game.Find<O_Human>().Single(h => h.isActiveAndEnabled && h.type == HumanType.MAGICIAN_2).coolTime);
 
             Assert.True(Until(game, () => Game.Find<O_HeroArrow>().Any(a => a.isActiveAndEnabled), 5));
@@ -105,10 +107,23 @@ namespace Tests
         [Fact]
         public void EnemyShotsCarryTheirPowerToTheHeroAndTheEgg()
         {
-            Game game = Run(false, new[] { 1 }, (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000));
-            Assert.True(Until(game, () => Game.Find<O_Arrow>().Any(a => a.isActiveAndEnabled), 60));
-            O_Arrow arrow = Game.Find<O_Arrow>().First(a => a.isActiveAndEnabled);
-            Assert.Contains(arrow.power, Spawned().Select(e => e.power));
+            Game game = Run(false, new[] { 1 }, (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000), Level(1, 2000));
+            O_Human hero = SeatedHero();
+            O_Castle egg = The<O_Castle>();
+            foreach ((Transform target, Func<float> hp) in new (Transform, Func<float>)[] { (egg.transform, () => egg.hpGaugeValue), (hero.transform.GetChild(0), () => hero.hp) })
+            {
+                O_Arrow arrow = null;
+                Assert.True(Until(game, () => (arrow = Game.Find<O_Arrow>().FirstOrDefault(a => a.isActiveAndEnabled)) != null, 60));
+                Assert.Contains(arrow.power, Spawned().Select(e => e.power));
+                float before = hp();
+                // A frame with time stopped: the arrow is put on its target, nothing else moves or shoots.
+                Time.timeScale = 0;
+                arrow.transform.position = target.position;
+                game.Do("wait 0.017");
+                Time.timeScale = 1;
+                Assert.False(arrow.gameObject.activeSelf);
+                Assert.Equal(before - arrow.power, hp());
+            }
         }
 
         [Fact]
@@ -201,6 +216,7 @@ namespace Tests
             Assert.All(Spawned(), e => Assert.Equal((EnemyType.ENEMY_00_MIDDLE_SHORT, 20, 10), (e.enemyType, e.maxHp, e.power)));
 
             Run(false, new[] { 1 }).Do("wait 15");
+            Assert.NotEmpty(Spawned());
             // ENEMY_4 keeps half the attack it is given.
             var stage21 = new[] { (4640, 176), (5564, 88), (6488, 120), (4640, 176), (4640, 44), (6488, 104), (5564, 88) };
             Assert.All(Spawned(), e => Assert.Equal(stage21[(int)e.enemyType], (e.maxHp, e.power)));

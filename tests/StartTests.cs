@@ -85,9 +85,12 @@ namespace Tests
         [Fact]
         public void TitleLocksHardModeUntilNormalModeIsCleared()
         {
-            Start();
+            Game game = Start();
             Assert.False(Title.hardStartButton.interactable);
             Assert.True(Title.lockImage.activeSelf);
+            game.Do("press M_TitleUIManager.ClickStart false");
+            game.Do("wait 1");
+            Assert.Equal("Title", Engine.ActiveScene);
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true);
             Start();
             Assert.True(Title.hardStartButton.interactable);
@@ -132,6 +135,8 @@ namespace Tests
         [Fact]
         public void ClickStartFadesIntoTheInGameSceneInTheChosenMode()
         {
+            Start();
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true);
             Game game = Start();
             game.Do("press M_TitleUIManager.ClickStart false");
             Assert.Equal("Title", Engine.ActiveScene);
