@@ -80,7 +80,7 @@ namespace Tests
             Assert.Equal(SettingVar.coolTimeMagician2, Game.Find<O_Human>().Single(h => h.isActiveAndEnabled && h.type == HumanType.MAGICIAN_2).coolTime);
 
             Assert.True(Until(game, () => Game.Find<O_HeroArrow>().Any(a => a.isActiveAndEnabled), 5));
-            Assert.True(Until(game, () => M_DataManager.Instance.dbUser.nowCoin > 0 && Text("Kills") != "0 / 10", 10));
+            Assert.True(Until(game, () => M_DataManager.Instance.dbUser.nowCoin > 0 && The<M_InGameUIManager>().waveDotRemainText.text != "0 / 10", 10));
             Assert.True(Until(game, () => Game.Find<O_Fire>().Any(a => a.isActiveAndEnabled), 5));
             Assert.True(Until(game, () => Game.Find<O_MagicBall>().Any(a => a.isActiveAndEnabled), 5));
             Assert.True(Until(game, () => Game.Find<O_HeroMine>().Any(a => a.isActiveAndEnabled), 5));
