@@ -63,7 +63,8 @@ namespace Host
             MonoBehaviour target = Find<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == cm[0] && b.isActiveAndEnabled);
             MethodInfo method = target?.GetType().GetMethods().FirstOrDefault(m => m.Name == cm[1] && m.GetParameters().Length == (w.Length > 1 ? 1 : 0));
             if (method == null) { Engine.Output("nothing to press: " + arg); return; }
-            string refused = Find<Pressable>().Select(p => p.Refusal(string.Join(" ", w))).FirstOrDefault(r => r != null);
+            string press = string.Join(" ", w);
+            string refused = Find<Pressable>().Select(p => p.Refusal(press)).FirstOrDefault(r => r != null);
             if (refused != null) { Engine.Output("not pressed: " + refused); return; }
             object[] args = w.Length > 1 ? new[] { Convert(w[1], method.GetParameters()[0].ParameterType) } : null;
             try { method.Invoke(target, args); }

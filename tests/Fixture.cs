@@ -29,6 +29,13 @@ namespace Tests
             return game;
         }
 
+        /// <summary>Saves normal mode as cleared, which opens hard mode, and starts again.</summary>
+        protected Game StartWithHardModeOpen()
+        {
+            M_EventManager.Instance.PostNotification(ZennoVia.EnumList.EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true);
+            return Start();
+        }
+
         protected static bool Printed(Game game, string text) => game.Log.Any(l => l != null && l.Contains(text));
 
         public void Dispose()

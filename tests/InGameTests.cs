@@ -12,8 +12,7 @@ namespace Tests
         Game InGame(bool normal = true)
         {
             Game game = Start();
-            // Hard mode opens once normal mode is cleared.
-            if (!normal) { M_EventManager.Instance.PostNotification(ZennoVia.EnumList.EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true); game = Start(); }
+            if (!normal) game = StartWithHardModeOpen();
             Do(game, "press M_TitleUIManager.ClickStart " + normal, "wait 2");
             return game;
         }

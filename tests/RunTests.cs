@@ -17,8 +17,7 @@ namespace Tests
         {
             Game game = Start();
             foreach (var s in saved) M_EventManager.Instance.PostNotification(s.type, null, s.value);
-            // Hard mode opens once normal mode is cleared.
-            if (!normal) { M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true); game = Start(); }
+            if (!normal) game = StartWithHardModeOpen();
             game.Do("press M_TitleUIManager.ClickStart " + normal.ToString().ToLowerInvariant());
             game.Do("wait 3");
             for (int i = 0; i < heroes.Length; i++)

@@ -91,8 +91,7 @@ namespace Tests
             game.Do("press M_TitleUIManager.ClickStart false");
             game.Do("wait 1");
             Assert.Equal("Title", Engine.ActiveScene);
-            M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true);
-            Start();
+            StartWithHardModeOpen();
             Assert.True(Title.hardStartButton.interactable);
             Assert.False(Title.lockImage.activeSelf);
         }
@@ -136,8 +135,7 @@ namespace Tests
         public void ClickStartFadesIntoTheInGameSceneInTheChosenMode()
         {
             Start();
-            M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_IS_NORMAL_CLEAR, null, true);
-            Game game = Start();
+            Game game = StartWithHardModeOpen();
             game.Do("press M_TitleUIManager.ClickStart false");
             Assert.Equal("Title", Engine.ActiveScene);
             game.Do("wait 1");
