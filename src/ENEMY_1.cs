@@ -121,7 +121,9 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
         if (!isDie)
         {
             // Killing the running tweens first stops a stun's OnComplete from calling AfterDamage
-            // while this shake plays. Die then runs when the shake ends.
+            // while this shake plays, and Update neither moves nor shoots. Die then runs when the
+            // shake ends.
+            isMovePossibleDamage = false;
             trans.DOKill();
             trans.DOShakePosition(0.7f, 0.23f, 16, 40, false, true).OnStepComplete(() => { M_SoundManager.Instance.enemy_damage_slime.Play(); }).OnComplete(() => { Die(); });
         }
@@ -203,7 +205,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
 
             // Pausing the tweens freezes a walk-back or black-hole tween in progress; AfterDamage
             // resumes them with DOPlay once the stun is over.
-            trans.DOPause();
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
             animator.SetBool("IsDamage", true);
             isMovePossibleDamage = false;
             spriteRenderer.color = Color.red;
@@ -269,7 +271,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
         {
             M_SoundManager.Instance.enemy_damage_slime.Play();
 
-            trans.DOPause();
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
             animator.SetBool("IsDamage", true);
             isMovePossibleDamage = false;
             spriteRenderer.color = Color.red;
@@ -506,8 +508,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
         // cleared again when the tween completes.
         isArrive = true;
         Vector3 direction = Vector3.up;
-        // direction.x of Vector3.up is 0, so this tween changes no position.
-        trans.DOMoveX(trans.position.x + (SettingVar.itemShieldBack * direction.x), 0.5f, false).SetEase(Ease.OutBack).OnComplete(() => { isArrive = false; }); ;
+        trans.DOMoveY(trans.position.y + (SettingVar.itemShieldBack * direction.y), 0.5f, false).SetEase(Ease.OutBack).OnComplete(() => { isArrive = false; }); ;
     }
 
     void OnTriggerEnter2D(Collider2D col)

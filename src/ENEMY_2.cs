@@ -229,8 +229,8 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 			// DOPause freezes any running move tween, such as a shield knockback or black-hole
 			// return, and AfterDamage resumes it with DOPlay. The shake tweens added below are not
 			// affected by this pause.
-			trans.DOPause();
-			animator.SetBool("IsDamage", false);
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+			animator.SetBool("IsDamage", true);
 			spriteRenderer.color = Color.red;
 			isMovePossibleDamage = false;
 
@@ -324,7 +324,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 		{
 			M_SoundManager.Instance.enemy_damage_general.Play();
 
-			trans.DOPause();
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
 			isMovePossibleDamage = false;
 			animator.SetBool("IsDamage", true);
 			spriteRenderer.color = Color.red;

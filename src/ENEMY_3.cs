@@ -17,6 +17,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 	private Vector2 blackHolePos;
 
 	private DOTweenPath path;
+	private Tween clearShake;   // killed at death, so no later DOPlay can finish it on a dead or reused enemy
 	private Vector2 blackHoleEnterPos;
 
 	Animator animator;
@@ -125,7 +126,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 		if (!isDie)
 		{
 			trans.DOPause();
-			trans.DOShakePosition(0.7f, 0.23f, 16, 40).OnStepComplete(() => {
+			clearShake = trans.DOShakePosition(0.7f, 0.23f, 16, 40).OnStepComplete(() => {
 				M_SoundManager.Instance.enemy_damage_slime.Play();
 			}).OnComplete(() => {
 				Die();
@@ -222,7 +223,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 		{
 			M_SoundManager.Instance.enemy_damage_slime.Play();
 
-			trans.DOPause();
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
 
 			spriteRenderer.color = Color.red;
 
@@ -297,7 +298,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 		{
 			M_SoundManager.Instance.enemy_damage_slime.Play();
 
-			trans.DOPause();
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
 
 			animator.SetBool("IsDamage", true);
 
@@ -440,6 +441,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 
 		M_EventManager.Instance.PostNotification(EVENT_TYPE.KILL_ENEMY, this, this);
 
+		if (clearShake != null) clearShake.Kill();
 		trans.DOPause();
 		// The enemy sinks 1 unit over 0.5 s. The hp bar is hidden at the end of the step, and the
 		// parent is deactivated at completion.
@@ -509,6 +511,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 			if (!isBlackHole)
 			{
 				col.enabled = false;
+				if (clearShake != null) clearShake.Kill();
 				trans.DOPause();
 				trans.DOShakePosition(0.2f, new Vector3(0.2f, 0.2f, 0f), 20, 20);
 				yield return new WaitForSeconds(0.3f);

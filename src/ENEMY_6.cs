@@ -212,9 +212,9 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
             M_SoundManager.Instance.enemy_damage_general.Play();
 
             animator.SetBool("IsDamage", true);
-            // Unlike HitEnemy, isMovePossibleDamage is never set to false here, so Update keeps
-            // moving the enemy while the item stun shake plays.
-            trans.DOPause();
+            // As in HitEnemy, Update stops moving the enemy while the item stun shake plays.
+            isMovePossibleDamage = false;
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
             spriteRenderer.color = Color.red;
             switch (tmpItemType)
             {
@@ -299,7 +299,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
         {
             M_SoundManager.Instance.enemy_damage_general.Play();
 
-            trans.DOPause();
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
             isMovePossibleDamage = false;
             animator.SetBool("IsDamage", true);
             spriteRenderer.color = Color.red;

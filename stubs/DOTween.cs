@@ -27,6 +27,8 @@ namespace DG.Tweening
         internal Action begin;
         internal Action<float> apply;
 
+        public void Kill() { killed = true; }
+
         void Begin() { started = true; begin?.Invoke(); }
         // raw = time in the current loop, 0..1; a Yoyo loop with an odd index runs backwards.
         void Apply(float raw)

@@ -150,6 +150,54 @@ namespace Tests
             Assert.InRange(hero.hp, 1, horse.nowHero.maxHp - 30);
         }
 
+        /// <summary>An enemy of each kind from its pool, high over the egg, as the wave spawner sets it up.</summary>
+        static IEnemy[] OneOfEachKind(int hp)
+        {
+            O_GameFlow flow = The<O_GameFlow>();
+            var pools = new[] { flow.enemyPool0, flow.enemyPool1, flow.enemyPool2, flow.enemyPool3, flow.enemyPool4, flow.enemyPool5, flow.enemyPool6 };
+            return pools.Select((pool, kind) =>
+            {
+                pool.TryGetNextObject(new Vector3(0, 4, 0), Quaternion.identity, out GameObject go);
+                flow.enemyHpBarPool.TryGetNextObject(Vector3.zero, Quaternion.identity, out GameObject bar);
+                IEnemy enemy = go.GetComponent<IEnemy>() ?? go.transform.GetChild(0).GetComponent<IEnemy>();
+                enemy.SetImfo((EnemyType)kind, go.transform.position, new Vector3(0, 3, 0), flow.castleTrans.position, 0.1f, 100, hp, 1, bar, false);
+                return enemy;
+            }).ToArray();
+        }
+
+        [Fact]
+        public void AFrozenOrShockedEnemyHitAgainThawsWhenItsStunEnds()
+        {
+            Game game = Run(true, new[] { 1 });
+            IEnemy[] enemies = OneOfEachKind(100000);
+            foreach (IEnemy e in enemies) { e.HitEnemy(HumanType.HUNTER_2); e.HitEnemy(HumanType.KNIGHT_0); }
+            game.Do("wait " + (SettingVar.iceStunTime + 0.5f));
+            Assert.All(enemies, e => Assert.False(e.ice.activeSelf, e.enemyType + " stays frozen"));
+
+            foreach (IEnemy e in enemies) { e.HitEnemy(HumanType.MAGICIAN_3); e.HitEnemyItem(ItemType.ITEM_2_FIRE); }
+            game.Do("wait " + (SettingVar.thunderStunTime + 0.5f));
+            Assert.All(enemies, e => Assert.False(e.thunder.activeSelf, e.enemyType + " stays shocked"));
+        }
+
+        [Fact]
+        public void AnEnemyKilledDuringTheClearShakeDiesOnceAndIsNotKilledWhenReused()
+        {
+            Game game = Run(true, new[] { 1 });
+            IEnemy enemy = OneOfEachKind(1)[3];
+            game.Do("wait 0.1");
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.CLEAR_BOSS_AND_START, null, 1);
+            game.Do("wait 0.2");
+            enemy.HitEnemy(HumanType.KNIGHT_0);
+            game.Do("wait 1");
+            Assert.False(enemy.trans.parent.gameObject.activeSelf);
+
+            IEnemy reused = OneOfEachKind(100)[3];
+            Assert.Same(enemy, reused);
+            game.Do("wait 1");
+            Assert.True(reused.trans.parent.gameObject.activeSelf);
+            Assert.Equal(100, reused.hp);
+        }
+
         [Fact]
         public void EachItemTakesEffectWhenTheHeadTouchesIt()
         {
