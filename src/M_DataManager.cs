@@ -141,9 +141,7 @@ public class M_DataManager : MonoBehaviour, IEventListener
         for (int i = 1; i < SettingVar.humanCount+1; i++)
             dbUser.heroLevel[i] = ObscuredPrefs.GetInt("heroLevel" + i);
         dbUser.nowHeroIndex = new int[SettingVar.dragonSize[SettingVar.dragonCount-1] + 1];
-        // Stops one short of the array length, so the last slot keeps 0 after a load even though
-        // InitData saved a value for it.
-        for (int i = 0; i < SettingVar.dragonSize[SettingVar.dragonCount-1]; i++)
+        for (int i = 0; i < dbUser.nowHeroIndex.Length; i++)
             dbUser.nowHeroIndex[i] = ObscuredPrefs.GetInt("nowHeroIndex" + i);
     }
 

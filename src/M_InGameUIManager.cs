@@ -737,10 +737,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
 
             M_EventManager.Instance.PostNotification(EVENT_TYPE.CLEAR_BOSS_AND_START, this, stage);
 
-            // In hard mode (stage 21 and up) this position uses the raw stage, while ClickStart
-            // offsets hard-mode stages by 20.
-            waveDot.transform.DOMoveX(waveBarFrontLeft + stage * waveDotOneGap, 0.15f);
-            waveBarFront.DOFillAmount(waveGauseOneGap * stage, 0.15f);
+            // As in ClickStart, hard-mode stages (21 and up) are offset by 20 on the wave bar.
+            waveDot.transform.DOMoveX(waveBarFrontLeft + (stage > 20 ? stage - 20 : stage) * waveDotOneGap, 0.15f);
+            waveBarFront.DOFillAmount(waveGauseOneGap * (stage > 20 ? stage - 20 : stage), 0.15f);
 
             isPlaying = true;
             remainEnemyCount = 0;
@@ -1696,12 +1695,14 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     #region Exit
     /// <summary>
     /// Toggles the exit popup, which is also bound to Escape in Update. Opening freezes time and
-    /// uses unscaled tweens. Closing tweens run on scaled time after timeScale returns to 1.
+    /// uses unscaled tweens. Closing gives back the time scale that it found (0 under the pause,
+    /// help or no-one popup), so its tweens are unscaled too.
     /// </summary>
     public void ActiveGameExitControl()
     {
         if (isExitPopUp.Equals(false))
         {
+            timeScaleBeforeExit = Time.timeScale;
             Time.timeScale = 0;
 
             gameExitPanel.SetActive(true);
@@ -1714,11 +1715,11 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         }
         else
         {
-            Time.timeScale = 1;
-            gameExitText.DOScale(0, 0.1f).SetEase(Ease.InBack);
-            gameExitYes.DOScale(0, 0.1f).SetEase(Ease.InBack);
-            gameExitNo.DOScale(0, 0.1f).SetEase(Ease.InBack);
-            gameExitPanel.GetComponent<Image>().DOFade(0, 0.1f).SetEase(Ease.InBack).OnComplete(() => gameExitPanel.SetActive(false));
+            Time.timeScale = timeScaleBeforeExit;
+            gameExitText.DOScale(0, 0.1f).SetUpdate(true).SetEase(Ease.InBack);
+            gameExitYes.DOScale(0, 0.1f).SetUpdate(true).SetEase(Ease.InBack);
+            gameExitNo.DOScale(0, 0.1f).SetUpdate(true).SetEase(Ease.InBack);
+            gameExitPanel.GetComponent<Image>().DOFade(0, 0.1f).SetUpdate(true).SetEase(Ease.InBack).OnComplete(() => gameExitPanel.SetActive(false));
 
             isExitPopUp = false;
         }
@@ -2576,6 +2577,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     public Transform gameExitNo;
 
     bool isExitPopUp;
+    float timeScaleBeforeExit;
 
     /// <summary>
     /// The coin value currently shown. Update eases it toward nowCoin.

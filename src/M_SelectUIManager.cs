@@ -105,14 +105,6 @@ public class M_SelectUIManager : MonoBehaviour {
         }
     }
 
-    private void FixedUpdate()
-    {
-        if (Input.GetMouseButtonDown(0))
-        {
-            CastRay();
-        }
-    }
-
     /// <summary>
     /// true only closes the popup again, through the toggle in ActiveGameExitControl. false quits
     /// the application.
@@ -131,7 +123,13 @@ public class M_SelectUIManager : MonoBehaviour {
 
     void Update () {
         magicLine2.Rotate(0, 0, Time.deltaTime * 5);
-       
+
+        // A click lasts one frame, so it is read here and not in FixedUpdate; frozen time (the
+        // exit prompt) still ignores it.
+        if (Input.GetMouseButtonDown(0) && Time.timeScale > 0)
+        {
+            CastRay();
+        }
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {

@@ -266,6 +266,7 @@ public class M_ThirdPartyManager : MonoBehaviour
 
         IronSourceEvents.onRewardedVideoAdOpenedEvent += RewardedVideoAdOpenedEvent;
         IronSourceEvents.onRewardedVideoAdRewardedEvent += RewardedVideoAdRewardedEvent;
+        IronSourceEvents.onRewardedVideoAdClosedEvent += RewardedVideoAdClosedEvent;
         IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += VideoAvailabilityChangedEvent;
         IronSource.Agent.init(SuperSonicAndroid);
         IronSource.Agent.setUserId(uniqueUserId);
@@ -282,8 +283,16 @@ public class M_ThirdPartyManager : MonoBehaviour
 
     }
 
+    /// <summary>
+    /// As after a close: the music stopped for the ad comes back, and a new interstitial is requested.
+    /// </summary>
     public void InterstitialShowFail(IronSourceError a)
     {
+        if (!M_DataManager.Instance.dbUser.isBGMMute)
+        {
+            M_SoundManager.Instance.BGM_in_game.Play();
+        }
+        IronSource.Agent.loadInterstitial();
     }
 
     /// <summary>
@@ -302,8 +311,8 @@ public class M_ThirdPartyManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Game music is stopped before the ad plays; InterstitialClosed restarts it unless the player
-    /// muted it.
+    /// Game music is stopped before the ad plays; InterstitialClosed, or InterstitialShowFail,
+    /// restarts it unless the player muted it.
     /// </summary>
     public void ShowInterstitialAd()
     {
@@ -330,8 +339,8 @@ public class M_ThirdPartyManager : MonoBehaviour
 
     public void ShowRewardAd()
     {
-        // Music is stopped only when a video is ready; RewardedVideoAdRewardedEvent restarts it
-        // after the reward.
+        // Music is stopped only when a video is ready; RewardedVideoAdClosedEvent restarts it when
+        // the video closes, rewarded or not.
         if (IronSource.Agent.isRewardedVideoAvailable())
         {
             M_SoundManager.Instance.BGM_in_game.Stop();
@@ -349,7 +358,7 @@ public class M_ThirdPartyManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Music resumes and the reward event is posted only when a reward is granted.
+    /// Music resumes and the reward event is posted when a reward is granted.
     /// </summary>
     void RewardedVideoAdRewardedEvent(IronSourcePlacement aa)
     {
@@ -360,6 +369,14 @@ public class M_ThirdPartyManager : MonoBehaviour
 
         percentTracker.triggerSeeAdsReward();
         M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.VIDEO_REWARD, this, null);
+    }
+
+    void RewardedVideoAdClosedEvent()
+    {
+        if (!M_DataManager.Instance.dbUser.isBGMMute && !M_SoundManager.Instance.BGM_in_game.isPlaying)
+        {
+            M_SoundManager.Instance.BGM_in_game.Play();
+        }
     }
 
     void RewardedVideoAdOpenedEvent()

@@ -209,6 +209,9 @@ namespace Tests
             game.Do("press M_InGameUIManager.ClickPauseControl");
             Assert.Contains("PauseText: PAUSE", Show(game));
             Assert.Equal(0, Time.timeScale);
+            Do(game, "key escape", "key escape", "wait 0.5");
+            Assert.DoesNotContain("GameExitText", Show(game));
+            Assert.Equal(0, Time.timeScale);
             Do(game, "press M_InGameUIManager.ClickPauseControl", "wait 0.5");
             Assert.DoesNotContain("PauseText", Show(game));
             Assert.Equal(1, Time.timeScale);

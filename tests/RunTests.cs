@@ -238,6 +238,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AHardModeBossDeathMovesTheWaveBarOneNotch()
+        {
+            Game game = Run(false, new[] { 1 });
+            M_InGameUIManager ui = The<M_InGameUIManager>();
+            Assert.Equal(1f / SettingVar.waveCount, ui.waveBarFront.fillAmount, 4);
+            // What the boss's death posts.
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.CLEAR_BOSS, null, null);
+            game.Do("wait 1.5");
+            Assert.Equal("WAVE 22", Text("Wave"));
+            Assert.Equal(2f / SettingVar.waveCount, ui.waveBarFront.fillAmount, 4);
+        }
+
+        [Fact]
         public void Stage20sBossClearsNormalModeAndUnlocksHardMode()
         {
             int[] heroes = { 1, 7, 13, 2, 8, 3, 9, 4 };

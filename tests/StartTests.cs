@@ -54,9 +54,12 @@ namespace Tests
             Assert.Contains("isRevisit=", File.ReadAllText(PrefsFile));
             Assert.Equal(1, User.visitCount);
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_BEST_WAVE, null, 7);
+            int lastSeat = User.nowHeroIndex.Length - 1;
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_NOW_HERO_INDEX, null, new KeyValue(lastSeat, 4));
             Game again = Start();
             Assert.Equal(2, User.visitCount);
             Assert.Equal(7, User.bestWave);
+            Assert.Equal(4, User.nowHeroIndex[lastSeat]);
             again.Do("show");
             Assert.True(Printed(again, "BestText: BEST 7"));
         }
@@ -232,6 +235,16 @@ namespace Tests
             M_EventManager.Instance.AddListener(EVENT_TYPE.VIDEO_REWARD, (t, s, p) => rewarded = true);
             M_ThirdPartyManager.Instance.ShowRewardAd();
             Assert.True(rewarded && Printed(game, "PercentTracker SEE_ADS_REWARD"));
+
+            // An interstitial that fails to show, or a video closed before its reward: the music comes back.
+            IronSource.Agent.ShowFails = IronSource.Agent.ClosedEarly = true;
+            int from = game.Log.Count;
+            M_ThirdPartyManager.Instance.ShowInterstitialAd();
+            Assert.True(M_SoundManager.Instance.BGM_in_game.isPlaying);
+            Assert.Contains("IronSource: load interstitial", game.Log.Skip(from));
+            rewarded = false;
+            M_ThirdPartyManager.Instance.ShowRewardAd();
+            Assert.True(!rewarded && M_SoundManager.Instance.BGM_in_game.isPlaying);
         }
     }
 }

@@ -12,6 +12,10 @@ public class IronSourceAgent
     /// <summary>True between loadBanner and destroyBanner (readable by tests).</summary>
     public bool BannerShown { get; internal set; }
 
+    /// <summary>Test hooks: interstitials fail to show; videos are closed before their reward.</summary>
+    public bool ShowFails { get; set; }
+    public bool ClosedEarly { get; set; }
+
     public void init(string appKey) { Debug.Log("IronSource: init " + appKey); }
 
     public void setUserId(string userId) { Debug.Log("IronSource: user " + userId); }
@@ -21,6 +25,7 @@ public class IronSourceAgent
     public void showInterstitial()
     {
         Debug.Log("IronSource: show interstitial");
+        if (ShowFails) { IronSourceEvents.RaiseInterstitialShowFailed(new IronSourceError()); return; }
         IronSourceEvents.RaiseInterstitialShown();
         IronSourceEvents.RaiseInterstitialClosed();
     }
@@ -47,13 +52,14 @@ public class IronSourceAgent
     {
         Debug.Log("IronSource: show rewarded video");
         IronSourceEvents.RaiseRewardedVideoOpened();
-        IronSourceEvents.RaiseRewardedVideoRewarded(new IronSourcePlacement());
+        if (!ClosedEarly) IronSourceEvents.RaiseRewardedVideoRewarded(new IronSourcePlacement());
+        IronSourceEvents.RaiseRewardedVideoClosed();
     }
 }
 
 public static class IronSourceEvents
 {
-    // Loads never fail and a video is always available here, so three events are never raised.
+    // Loads never fail and a video is always available here, so two events are never raised.
 #pragma warning disable CS0414
     public static event Action onInterstitialAdShowSucceededEvent;
     public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent;
@@ -61,13 +67,16 @@ public static class IronSourceEvents
     public static event Action onInterstitialAdClosedEvent;
     public static event Action onRewardedVideoAdOpenedEvent;
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+    public static event Action onRewardedVideoAdClosedEvent;
     public static event Action<bool> onRewardedVideoAvailabilityChangedEvent;
 #pragma warning restore CS0414
 
     internal static void RaiseInterstitialShown() { onInterstitialAdShowSucceededEvent?.Invoke(); }
     internal static void RaiseInterstitialClosed() { onInterstitialAdClosedEvent?.Invoke(); }
+    internal static void RaiseInterstitialShowFailed(IronSourceError error) { onInterstitialAdShowFailedEvent?.Invoke(error); }
     internal static void RaiseRewardedVideoOpened() { onRewardedVideoAdOpenedEvent?.Invoke(); }
     internal static void RaiseRewardedVideoRewarded(IronSourcePlacement placement) { onRewardedVideoAdRewardedEvent?.Invoke(placement); }
+    internal static void RaiseRewardedVideoClosed() { onRewardedVideoAdClosedEvent?.Invoke(); }
 
     /// <summary>Test hook: drops every handler (static events outlive a test) and the agent's banner.</summary>
     public static void Reset()
@@ -78,8 +87,9 @@ public static class IronSourceEvents
         onInterstitialAdClosedEvent = null;
         onRewardedVideoAdOpenedEvent = null;
         onRewardedVideoAdRewardedEvent = null;
+        onRewardedVideoAdClosedEvent = null;
         onRewardedVideoAvailabilityChangedEvent = null;
-        IronSource.Agent.BannerShown = false;
+        IronSource.Agent.BannerShown = IronSource.Agent.ShowFails = IronSource.Agent.ClosedEarly = false;
     }
 }
 
