@@ -515,7 +515,7 @@ public class O_BossDragon : MonoBehaviour, IEnemy
         M_EventManager.Instance.PostNotification(EVENT_TYPE.KILL_ENEMY, this, this);
 
         // Stops the running pattern so it cannot restart the idle bob or clear isNowDo. The fire
-        // objects are hidden here because the pattern will no longer hide them itself.
+        // objects and the laser are put away here because the pattern will no longer do it itself.
         if (doCor != null)
         {
             StopCoroutine(doCor);
@@ -523,6 +523,9 @@ public class O_BossDragon : MonoBehaviour, IEnemy
         patternPool[0].SetActive(false);
         patternPool[1].SetActive(false);
         patternPool[2].SetActive(false);
+        laserCollider.enabled = false;
+        laserLine.SetWidth(0, 0);
+        laserSphere.gameObject.SetActive(false);
         head.DOKill();
         armLeft.DOKill();
         armRight.DOKill();

@@ -18,6 +18,7 @@ public class O_BossFire : MonoBehaviour {
     /// </summary>
     Dictionary<Collider2D, float> enemyList = new Dictionary<Collider2D, float>();
     void Awake() {
+        coolTime = SettingVar.itemFireAttackCoolTime;
         warmingTrans = transform.parent;
         warmingRenderer = warmingTrans.GetComponent<SpriteRenderer>();
         fireTrans = transform;

@@ -251,6 +251,34 @@ namespace Tests
         }
 
         [Fact]
+        public void ABossFireHurtsOncePerCoolTimeAndItsLaserEndsWithItsDeath()
+        {
+            Game game = Run(true, new[] { 1 }, Level(1, 2000));
+            O_Human hero = SeatedHero();
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.APPEAR_BOSS, null, EnemyType.BOSS_00);
+            O_BossDragon boss = The<O_GameFlow>().bossObject[0].transform.GetChild(0).GetComponent<O_BossDragon>();
+            boss.hp = int.MaxValue;
+            // A fire pattern whose first zone, once its warning is over, covers the whole field and the hero.
+            GameObject fire = boss.patternPool[0];
+            fire.SetActive(true);
+            game.Do("wait 0.1");
+            Game.Find<O_BossFire>().First(f => f.transform.parent.parent == fire.transform).GetComponent<BoxCollider2D>().size = new Vector2(100, 100);
+            int before = hero.hp, fireDamage = (int)(hero.maxHp * SettingVar.bossFireDamage);
+            Assert.True(Until(game, () => hero.hp <= before - fireDamage, 4));
+            int hurt = hero.hp;
+            game.Do("wait 0.5");
+            Assert.True(hurt - hero.hp < fireDamage);
+            fire.SetActive(false);
+
+            Collider2D laser = boss.laserObject.GetComponent<Collider2D>();
+            Assert.True(Until(game, () => laser.enabled, 120));
+            boss.hp = 1;
+            boss.HitEnemy(HumanType.KNIGHT_0);
+            game.Do("wait 0.1");
+            Assert.False(laser.enabled || boss.laserSphere.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void Stage20sBossClearsNormalModeAndUnlocksHardMode()
         {
             int[] heroes = { 1, 7, 13, 2, 8, 3, 9, 4 };
