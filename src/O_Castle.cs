@@ -215,6 +215,10 @@ public class O_Castle : MonoBehaviour {
     }
 
     public void OnHitEgg(int damage) {
+        // A broken egg takes no more hits, so GameOver starts once.
+        if (hpGaugeValue <= 0f) {
+            return;
+        }
         // Killing the tween first restarts the red flash on rapid hits instead of stacking it.
         DOTween.Kill(hpGaugeFrontImage);
         hpGaugeFrontImage.color = Color.red;
@@ -233,7 +237,7 @@ public class O_Castle : MonoBehaviour {
         hpGaugeFrontImage.fillAmount = hpGaugeValue * hpGaugeRate;
         hpGaugeFrontImageShow.fillAmount = hpGaugeValue * hpGaugeRate - 0.04f;
 
-        // HP is clamped to 0 for the text and tint; another hit afterwards starts GameOver again.
+        // HP is clamped to 0 for the text and tint.
         if (hpGaugeValue <= 0f) {
             hpGaugeValue = 0f;
             M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.GAME_OVER_MOVE_FINISH, this, null);

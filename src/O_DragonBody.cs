@@ -8,10 +8,12 @@ public class O_DragonBody : MonoBehaviour {
     int nowHeroIndex;
     GameObject powerBuffImage;
     /// <summary>
-    /// Showing is instant; hiding scales to 0 over 0.2 s first. Showing does not reset that scale.
+    /// Showing is instant and undoes a hide still running; hiding scales to 0 over 0.2 s first.
     /// </summary>
     public void PowerBuffImageActiveControl(bool isActive) {
         if (isActive) {
+            DOTween.Kill(powerBuffImage.transform);
+            powerBuffImage.transform.localScale = Vector3.one;
             powerBuffImage.SetActive(isActive);
         } else {
             DOTween.Kill(powerBuffImage.transform);

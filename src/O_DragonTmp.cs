@@ -669,6 +669,18 @@ public class O_DragonTmp: MonoBehaviour
             StopCoroutine(useLaserCor);
         }
 
+        // A mine slow or a boost still running would put the sky speed back during the clear.
+        if (hitMineCor != null)
+        {
+            StopCoroutine(hitMineCor);
+        }
+        isNowHitMine = false;
+
+        if (clickBoost != null)
+        {
+            StopCoroutine(clickBoost);
+        }
+
         boostEffectImage.SetActive(false);
 
         yield return new WaitForSeconds(SettingVar.gameClearShowTime + 0.5f);
@@ -959,7 +971,7 @@ public class O_DragonTmp: MonoBehaviour
         if (bodyParts.Count == 1)
         {
             dragonPartPool.TryGetNextObject(bodyParts[bodyParts.Count - 1].position, bodyParts[bodyParts.Count - 1].rotation, out dragonPart);
-            dragonPart.transform.DOLocalMoveY(preTailPivotLocalY, 0);
+            dragonPart.transform.GetChild(0).DOLocalMoveY(preTailPivotLocalY, 0);
             bodyParts.Add(dragonPart.transform);
 
             OnChangeHuman(new ChangeHumanStruct(bodyParts.Count - 1, socketTypeList[bodyParts.Count - 1]));

@@ -322,9 +322,9 @@ public class O_GameFlow : MonoBehaviour
 
                 Vector3 tmpCreatePos = Vector3.one;
                 // Rejection sampling: random points in the corner-marker rectangle are retried
-                // until none lies within itemCreateDist of a placed rock or item. Nothing ever
-                // removes entries from rockAndItemList, so if the rectangle fills, this loop never
-                // exits.
+                // until none lies within itemCreateDist of a rock or item still on the field.
+                // Items taken or cleared since leave the list first, so it cannot fill up.
+                rockAndItemList.RemoveAll(tmp => !tmp.gameObject.activeSelf);
                 while (true)
                 {
                     tmpCreatePos = new Vector3(Random.Range(coinCreateLeftUpPos.position.x,

@@ -44,6 +44,8 @@ public class O_Item : MonoBehaviour {
 	}
 
 	void OnDisable() {
+		// The endless bob ends here; OnEnable starts a new one.
+		transform.DOKill();
 		transform.localScale = Vector3.zero;
 		shadowTrans.localScale = Vector3.zero;
 	}

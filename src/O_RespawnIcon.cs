@@ -29,6 +29,9 @@ public class O_RespawnIcon : MonoBehaviour {
 
 	void OnDisable() {
 		transform.localScale = Vector3.zero;
+		// A countdown cut short is dropped, so an icon enabled again runs only its new one.
+		DOTween.Kill(coverImage);
+		DOTween.Kill(transform);
 
 		// Disabling, by timeout or otherwise, always requests a new horse for this hero.
 		M_EventManager.Instance.PostNotification (ZennoVia.EnumList.EVENT_TYPE.CREATE_HORSE, this, heroIndex);

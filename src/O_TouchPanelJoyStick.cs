@@ -489,7 +489,7 @@ public class O_TouchPanelJoyStick : MonoBehaviour, IPointerUpHandler, IPointerDo
 			
 			// If the finger goes past aggroRange, the base is pulled along so it stays exactly
 			// aggroRange behind the finger. The knob is then clamped again against the new base
-			// position.
+			// position, toward the finger.
 			if(dist > screenHeight*SettingVar.aggroRange)
 			{
 				
@@ -497,7 +497,7 @@ public class O_TouchPanelJoyStick : MonoBehaviour, IPointerUpHandler, IPointerDo
 					(screenHeight*SettingVar.aggroRange)*((Vector2)joyStickBackTrans.position - eventData.position).normalized;
 
 				joyStickFrontTrans.position = joyStickBackTrans.position + 
-					(screenHeight*SettingVar.touchRange)*(joyStickFrontTrans.position - joyStickBackTrans.position).normalized;
+					(screenHeight*SettingVar.touchRange)*(Vector3)dirVec;
 
 			
 			}

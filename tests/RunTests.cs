@@ -92,7 +92,13 @@ namespace Tests
         public void EnemiesShootAndBombTheEggUntilGameOverAndTheRewardVideoPaysTheRunAgain()
         {
             Game game = Run(true, new[] { 1 });
+            int overs = 0;
+            M_EventManager.Instance.AddListener(EVENT_TYPE.GAME_OVER, (t, s, p) => overs++);
             Assert.True(Until(game, () => Printed(game, "IronSource: show interstitial"), 120));
+            // A bomb landing on the broken egg ends nothing again.
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.HIT_EGG, null, 10);
+            game.Do("wait 1");
+            Assert.Equal(1, overs);
             Assert.Equal("STAGE 1", Text("ResultWave"));
             Assert.StartsWith("HP: 0 /", Text("EggHp"));
             int coins = int.Parse(Text("Coins"));
