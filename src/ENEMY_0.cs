@@ -205,7 +205,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
             M_SoundManager.Instance.enemy_damage_slime.Play();
             // The move tween is paused rather than killed, so AfterDamage can resume it with
             // DOPlay.
-            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             // While this flag is false, Update stops walking toward the destination until the stun
             // ends.
             isMovePossibleDamage = false;
@@ -321,7 +321,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
         if (!isDie)
         {
             M_SoundManager.Instance.enemy_damage_slime.Play();
-            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             isMovePossibleDamage = false;
 
 

@@ -205,7 +205,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
 
             // Pausing the tweens freezes a walk-back or black-hole tween in progress; AfterDamage
             // resumes them with DOPlay once the stun is over.
-            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             animator.SetBool("IsDamage", true);
             isMovePossibleDamage = false;
             spriteRenderer.color = Color.red;
@@ -271,7 +271,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
         {
             M_SoundManager.Instance.enemy_damage_slime.Play();
 
-            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             animator.SetBool("IsDamage", true);
             isMovePossibleDamage = false;
             spriteRenderer.color = Color.red;

@@ -229,7 +229,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 			// DOPause freezes any running move tween, such as a shield knockback or black-hole
 			// return, and AfterDamage resumes it with DOPlay. The shake tweens added below are not
 			// affected by this pause.
-			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
 			animator.SetBool("IsDamage", true);
 			spriteRenderer.color = Color.red;
 			isMovePossibleDamage = false;
@@ -324,7 +324,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 		{
 			M_SoundManager.Instance.enemy_damage_general.Play();
 
-			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
 			isMovePossibleDamage = false;
 			animator.SetBool("IsDamage", true);
 			spriteRenderer.color = Color.red;

@@ -223,7 +223,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 		{
 			M_SoundManager.Instance.enemy_damage_slime.Play();
 
-			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
 
 			spriteRenderer.color = Color.red;
 
@@ -298,7 +298,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 		{
 			M_SoundManager.Instance.enemy_damage_slime.Play();
 
-			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+			if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
 
 			animator.SetBool("IsDamage", true);
 

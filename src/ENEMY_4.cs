@@ -218,7 +218,7 @@ public class ENEMY_4 : MonoBehaviour, IEnemy {
 
             // DOPause holds any running shield or black-hole tween, and AfterDamage's DOPlay
             // resumes it. The shake below is created after the pause, so it still plays.
-            if ((ice.activeSelf == false) && (thunder.activeSelf == false)) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if ((ice.activeSelf == false) && (thunder.activeSelf == false)) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             isMovePossibleDamage = false;
             animator.SetBool("IsDamage", true);
             spriteRenderer.color = Color.red;// 얘가 스테이지 넘어갈 때 다시 wwhite로
@@ -302,7 +302,7 @@ public class ENEMY_4 : MonoBehaviour, IEnemy {
         {
 
             M_SoundManager.Instance.enemy_damage_slime.Play();
-            if ((ice.activeSelf == false) && (thunder.activeSelf == false)) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if ((ice.activeSelf == false) && (thunder.activeSelf == false)) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             isMovePossibleDamage = false;
             animator.SetBool("IsDamage", true);
             spriteRenderer.color = Color.red;// 얘가 스테이지 넘어갈 때 다시 wwhite로

@@ -180,7 +180,7 @@ public void HitEnemyItem(ItemType tmpItemType)
         // Pauses running tweens such as a shield knockback or black hole return. AfterDamage
         // resumes them with DOPlay. The shake made next is created after the pause, so it still
         // plays.
-        if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+        if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
         spriteRenderer.color = Color.red;
 
         switch (tmpItemType)
@@ -266,7 +266,7 @@ public void HitEnemy(HumanType tmpHeroType)
         //색 발그레
         M_SoundManager.Instance.enemy_damage_general.Play();
         animator.SetBool("IsDamage", true);
-        if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+        if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
         spriteRenderer.color = Color.red;
         // While this is false, Update skips movement, timers and even hp bar tracking.
         isMovePossibleDamage = false;

@@ -214,7 +214,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
             animator.SetBool("IsDamage", true);
             // As in HitEnemy, Update stops moving the enemy while the item stun shake plays.
             isMovePossibleDamage = false;
-            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             spriteRenderer.color = Color.red;
             switch (tmpItemType)
             {
@@ -299,7 +299,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
         {
             M_SoundManager.Instance.enemy_damage_general.Play();
 
-            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // a running ice or thunder stun already holds them, and keeps running
+            if (!ice.activeSelf && !thunder.activeSelf) trans.DOPause();   // during an ice or thunder stun, its pause already holds them and its shake goes on
             isMovePossibleDamage = false;
             animator.SetBool("IsDamage", true);
             spriteRenderer.color = Color.red;
