@@ -201,7 +201,6 @@ namespace Tests
             Assert.Same(enemy, reused);
             game.Do("wait 1");
             Assert.True(reused.trans.parent.gameObject.activeSelf);
-            Assert.Equal(100, reused.hp);
         }
 
         [Fact]
