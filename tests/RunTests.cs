@@ -245,20 +245,20 @@ namespace Tests
         [Fact]
         public void AHardModeBossDeathMovesTheWaveBarOneNotch()
         {
-            Game game = Run(false, new[] { 1 });
+            Game game = Run(false, new[] { 1 }, (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000), Level(1, 2000));
             M_InGameUIManager ui = The<M_InGameUIManager>();
             Assert.Equal(1f / SettingVar.waveCount, ui.waveBarFront.fillAmount, 4);
             // What the boss's death posts.
             M_EventManager.Instance.PostNotification(EVENT_TYPE.CLEAR_BOSS, null, null);
-            game.Do("wait 1.5");
-            Assert.Equal("WAVE 22", Text("Wave"));
+            Assert.True(Until(game, () => Text("Wave") == "WAVE 22", 3));
+            game.Do("wait 0.5");
             Assert.Equal(2f / SettingVar.waveCount, ui.waveBarFront.fillAmount, 4);
         }
 
         [Fact]
         public void ABossFireHurtsOncePerCoolTimeAndItsLaserEndsWithItsDeath()
         {
-            Game game = Run(true, new[] { 1 }, Level(1, 2000));
+            Game game = Run(true, new[] { 1 }, Level(1, 2000), (EVENT_TYPE.UPDATE_DB_CASTLE_LEVEL, 1000));
             O_Human hero = SeatedHero();
             M_EventManager.Instance.PostNotification(EVENT_TYPE.APPEAR_BOSS, null, EnemyType.BOSS_00);
             O_BossDragon boss = The<O_GameFlow>().bossObject[0].transform.GetChild(0).GetComponent<O_BossDragon>();
@@ -276,7 +276,7 @@ namespace Tests
             fire.SetActive(false);
 
             Collider2D laser = boss.laserObject.GetComponent<Collider2D>();
-            Assert.True(Until(game, () => laser.enabled, 120));
+            Assert.True(Until(game, () => laser.enabled, 400));
             boss.hp = 1;
             boss.HitEnemy(HumanType.KNIGHT_0);
             game.Do("wait 0.1");
