@@ -738,8 +738,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             M_EventManager.Instance.PostNotification(EVENT_TYPE.CLEAR_BOSS_AND_START, this, stage);
 
             // As in ClickStart, hard-mode stages (21 and up) are offset by 20 on the wave bar.
-            waveDot.transform.DOMoveX(waveBarFrontLeft + (stage > 20 ? stage - 20 : stage) * waveDotOneGap, 0.15f);
-            waveBarFront.DOFillAmount(waveGauseOneGap * (stage > 20 ? stage - 20 : stage), 0.15f);
+            int tmpBarStage = stage > 20 ? stage - 20 : stage;
+            waveDot.transform.DOMoveX(waveBarFrontLeft + tmpBarStage * waveDotOneGap, 0.15f);
+            waveBarFront.DOFillAmount(waveGauseOneGap * tmpBarStage, 0.15f);
 
             isPlaying = true;
             remainEnemyCount = 0;
