@@ -136,7 +136,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
     /// This resets every per-spawn field, so a pooled, reused object starts clean. The damage,
     /// black-hole and move flags must all be cleared here or a reused enemy could stay frozen.
     /// </summary>
-    public void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
+    public void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
     {
         isBoss = tmpIsBoss;
 

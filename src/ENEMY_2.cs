@@ -134,7 +134,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 		isMovePossibleDamage = false;
 	}
 
-	public void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, 
+	public void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, 
 						 Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
 	{
 		isBoss = tmpIsBoss;
@@ -503,7 +503,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 	}
 
 	/// <summary>
-	/// The object is deactivated rather than destroyed, so it can be reused through SetImfo.
+	/// The object is deactivated rather than destroyed, so it can be reused through SetInfo.
 	/// </summary>
 	public void AfterDie()
 	{
@@ -524,7 +524,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 	void MoveAttack()
 	{
 		// A dash moves at 1.8 times the base speed. realMoveSpeed is set back to moveSpeed only
-		// when SetImfo runs again.
+		// when SetInfo runs again.
 		realMoveSpeed = moveSpeed * 1.8f;
 		animator.SetBool("IsIdle", false);
 

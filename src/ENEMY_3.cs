@@ -139,7 +139,7 @@ public class ENEMY_3 : MonoBehaviour, IEnemy
 		isMovePossible = false;
 	}
 
-	public void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed,
+	public void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed,
 						float tmpShotSpeed, int tmpHp, int tmpPower,GameObject enemyHpBar, bool tmpIsBoss)
 	{
 		isBoss = tmpIsBoss;

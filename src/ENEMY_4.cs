@@ -7,7 +7,7 @@ using ZennoVia;
 
 /// <summary>
 /// Enemy that walks from initPos to destination, then fires bursts downward every shotSpeed
-/// seconds. Hits pause its tweens and stun it; it sinks and deactivates on death, and SetImfo
+/// seconds. Hits pause its tweens and stun it; it sinks and deactivates on death, and SetInfo
 /// prepares it for the next spawn.
 /// </summary>
 public class ENEMY_4 : MonoBehaviour, IEnemy {
@@ -91,7 +91,7 @@ public class ENEMY_4 : MonoBehaviour, IEnemy {
         col = GetComponent<Collider2D>();
         spriteRenderer = GetComponent<SpriteRenderer>();
         animator = GetComponent<Animator>();
-        // SetImfo replaces this array with the user's saved hero levels.
+        // SetInfo replaces this array with the user's saved hero levels.
         heroLevel = new int[SettingVar.humanCount + 1];
         trans = transform;
         ice = trans.GetChild(0).gameObject;
@@ -157,7 +157,7 @@ public class ENEMY_4 : MonoBehaviour, IEnemy {
     /// Resets everything a previous life may have changed, because Die only deactivates the object.
     /// Bosses are scaled by bossEnemyScale and get a 2× bar instead of 1.5×.
     /// </summary>
-    public void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp,
+    public void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp,
         int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
     {
         col.enabled = true;

@@ -120,7 +120,7 @@ private void OnClearBoss()
 /// Objects come from a pool, so every per-life state is reset here, including colours, flags,
 /// timers, colliders and effect children.
 /// </summary>
-public void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos,
+public void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos,
     float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
 {
     col.enabled = true;

@@ -143,7 +143,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
     /// Called every time an object is taken from the pool, so all state from a previous life is
     /// reset here: timers, stun flags, colour, collider, and hp bar.
     /// </summary>
-    public void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
+    public void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int tmpPower, GameObject enemyHpBar, bool tmpIsBoss)
     {
         col.enabled = true;
         isBoss = tmpIsBoss;

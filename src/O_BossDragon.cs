@@ -295,7 +295,7 @@ public class O_BossDragon : MonoBehaviour, IEnemy
         head = transform;
         armLeft = transform.parent.GetChild(1);
         armRight = transform.parent.GetChild(2);
-        // Sized humanCount + 1 so hero indexes 0 through humanCount fit. SetImfo replaces it with
+        // Sized humanCount + 1 so hero indexes 0 through humanCount fit. SetInfo replaces it with
         // the user's levels.
         heroLevel = new int[SettingVar.humanCount + 1];
         trans = transform;
@@ -314,7 +314,7 @@ public class O_BossDragon : MonoBehaviour, IEnemy
         damageEffectSword = trans.GetChild(3).GetComponent<Animator>();
     }
 
-    public void SetImfo(EnemyType tmpEnemyType,
+    public void SetInfo(EnemyType tmpEnemyType,
                         Vector3 tmpInitPos, Vector3 tmpDestination,
                         Vector3 tmpEggPos,
                         float tmpMoveSpeed, float tmpShotSpeed,

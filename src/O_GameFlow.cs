@@ -74,7 +74,7 @@ public class O_GameFlow : MonoBehaviour
     void Start()
     {
         heroLevel = M_DataManager.Instance.dbUser.heroLevel;
-        // Pooled objects are first placed off-screen here. SetImfo then gives them their real
+        // Pooled objects are first placed off-screen here. SetInfo then gives them their real
         // start position.
         baseInitPos = new Vector3(-10f, -10f, 0f);
 
@@ -424,7 +424,7 @@ public class O_GameFlow : MonoBehaviour
                 // from the spawn point.
                 float tmpDistans2 = Vector3.Distance(tmpInitPos,
                     castleTrans.position);
-                nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                     EnemyType.ENEMY_01_MIDDLE_LONG,
                     tmpInitPos,
                     tmpInitPos + Vector3.down *
@@ -443,7 +443,7 @@ public class O_GameFlow : MonoBehaviour
                     out nowCreateEnemy);
                 float tmpDistans3 = Vector3.Distance(tmpInitPos,
                     castleTrans.position);
-                nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                     EnemyType.ENEMY_02_MIDDLE_RARE,
                     tmpInitPos,
                     tmpInitPos + Vector3.down * Random.Range(tmpDistans3 * .4f,
@@ -461,7 +461,7 @@ public class O_GameFlow : MonoBehaviour
                     out nowCreateEnemy);
                 float tmpDistans4 = Vector3.Distance(tmpInitPos,
                     castleTrans.position);
-                nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                     EnemyType.ENEMY_04_TOP_LONG,
                     tmpInitPos,
                     tmpInitPos + Vector3.down * Random.Range(tmpDistans4 * .4f,
@@ -488,7 +488,7 @@ public class O_GameFlow : MonoBehaviour
                     tmpDestination2 = new Vector3(1, Random.Range(-.8f, -1.2f), 0);
                 }
 
-                nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                     EnemyType.ENEMY_05_TOP_RARE,
                     tmpInitPos,
                     tmpDestination2, floorTrans.position, 1f, 0.75f,
@@ -511,7 +511,7 @@ public class O_GameFlow : MonoBehaviour
                     tmpDestination3 = new Vector3(Random.Range(.8f, 1.2f), -1, 0);
                 }
 
-                nowCreateEnemy.transform.GetComponent<IEnemy>().SetImfo(
+                nowCreateEnemy.transform.GetComponent<IEnemy>().SetInfo(
                     EnemyType.ENEMY_06_BOTTOM_SHORT,
                     tmpInitPos,
                     tmpDestination3, floorTrans.position,
@@ -524,7 +524,7 @@ public class O_GameFlow : MonoBehaviour
             {
                 bossHpBar.SetActive(true);
                 bossObject[0].SetActive(true);
-                bossObject[0].transform.GetChild(0).GetComponent<IEnemy>().SetImfo(
+                bossObject[0].transform.GetChild(0).GetComponent<IEnemy>().SetInfo(
                     EnemyType.BOSS_00,
                     tmpInitPos,
                     tmpInitPos, floorTrans.position,
@@ -538,7 +538,7 @@ public class O_GameFlow : MonoBehaviour
             {
                 bossHpBar.SetActive(true);
                 bossObject[1].SetActive(true);
-                bossObject[1].transform.GetChild(0).GetComponent<IEnemy>().SetImfo(
+                bossObject[1].transform.GetChild(0).GetComponent<IEnemy>().SetInfo(
                     EnemyType.BOSS_01,
                     tmpInitPos,
                     tmpInitPos, floorTrans.position,
@@ -552,7 +552,7 @@ public class O_GameFlow : MonoBehaviour
             {
                 bossHpBar.SetActive(true);
                 bossObject[2].SetActive(true);
-                bossObject[2].transform.GetChild(0).GetComponent<IEnemy>().SetImfo(
+                bossObject[2].transform.GetChild(0).GetComponent<IEnemy>().SetInfo(
                     EnemyType.BOSS_02,
                     tmpInitPos,
                     tmpInitPos, floorTrans.position,
@@ -566,7 +566,7 @@ public class O_GameFlow : MonoBehaviour
             {
                 bossHpBar.SetActive(true);
                 bossObject[3].SetActive(true);
-                bossObject[3].transform.GetChild(0).GetComponent<IEnemy>().SetImfo(
+                bossObject[3].transform.GetChild(0).GetComponent<IEnemy>().SetInfo(
                     EnemyType.BOSS_03,
                     tmpInitPos,
                     tmpInitPos, floorTrans.position,
@@ -697,7 +697,7 @@ public class O_GameFlow : MonoBehaviour
                     // double attack.
                     if (isMany)
                     {
-                        nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                        nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                             EnemyType.ENEMY_00_MIDDLE_SHORT,
                             tmpInitPos,
                             new Vector3(tmpInitPos.x, castleTrans.position.y, 0),
@@ -708,7 +708,7 @@ public class O_GameFlow : MonoBehaviour
                     }
                     else
                     {
-                        nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                        nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                             EnemyType.ENEMY_00_MIDDLE_SHORT,
                             tmpInitPos,
                             new Vector3(tmpInitPos.x, castleTrans.position.y, 0),
@@ -729,7 +729,7 @@ public class O_GameFlow : MonoBehaviour
                         out nowCreateEnemy);
                     float tmpDistans = Vector3.Distance(tmpInitPos,
                         castleTrans.position);
-                    nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                    nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                         EnemyType.ENEMY_01_MIDDLE_LONG,
                         tmpInitPos,
                         tmpInitPos + Vector3.down * Random.Range(tmpDistans * .4f,
@@ -748,7 +748,7 @@ public class O_GameFlow : MonoBehaviour
                         out nowCreateEnemy);
                     float tmpDistans2 = Vector3.Distance(tmpInitPos,
                         castleTrans.position);
-                    nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                    nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                         EnemyType.ENEMY_02_MIDDLE_RARE,
                         tmpInitPos,
                         tmpInitPos + Vector3.down * Random.Range(tmpDistans2 * .4f,
@@ -771,7 +771,7 @@ public class O_GameFlow : MonoBehaviour
                     if (isMany)
                     {
                         nowCreateEnemy.transform.GetChild(0).GetComponent<IEnemy>()
-                            .SetImfo
+                            .SetInfo
                             (
                                 EnemyType.ENEMY_03_TOP_SHORT,
                                 tmpInitPos, castleTrans.position, castleTrans.position,
@@ -782,7 +782,7 @@ public class O_GameFlow : MonoBehaviour
                     else
                     {
                         nowCreateEnemy.transform.GetChild(0).GetComponent<IEnemy>()
-                            .SetImfo
+                            .SetInfo
                             (
                                 EnemyType.ENEMY_03_TOP_SHORT,
                                 tmpInitPos, castleTrans.position, castleTrans.position,
@@ -803,7 +803,7 @@ public class O_GameFlow : MonoBehaviour
                         out nowCreateEnemy);
                     float tmpDistans3 = Vector3.Distance(tmpInitPos,
                         castleTrans.position);
-                    nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                    nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                         EnemyType.ENEMY_04_TOP_LONG,
                         tmpInitPos,
                         tmpInitPos + Vector3.down * Random.Range(tmpDistans3 * .4f,
@@ -829,7 +829,7 @@ public class O_GameFlow : MonoBehaviour
                         tmpDestination = new Vector3(1, Random.Range(-.8f, -1.2f), 0);
                     }
 
-                    nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
+                    nowCreateEnemy.GetComponent<IEnemy>().SetInfo(
                         EnemyType.ENEMY_05_TOP_RARE,
                         tmpInitPos,
                         tmpDestination, floorTrans.position, 1f, 0.75f,
@@ -853,7 +853,7 @@ public class O_GameFlow : MonoBehaviour
                         tmpDestination2 = new Vector3(Random.Range(.8f, 1.2f), -1, 0);
                     }
 
-                    nowCreateEnemy.transform.GetComponent<IEnemy>().SetImfo(
+                    nowCreateEnemy.transform.GetComponent<IEnemy>().SetInfo(
                         EnemyType.ENEMY_06_BOTTOM_SHORT,
                         tmpInitPos,
                         tmpDestination2, floorTrans.position,

@@ -201,7 +201,7 @@ public interface IEnemy
 	/// <summary>
 	/// Sets up a pooled enemy for reuse. hp is also taken as the starting value.
 	/// </summary>
-	void SetImfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int power, GameObject enemyHpBar, bool isBoss);
+	void SetInfo(EnemyType tmpEnemyType, Vector3 tmpInitPos, Vector3 tmpDestination, Vector3 tmpEggPos, float tmpMoveSpeed, float tmpShotSpeed, int tmpHp, int power, GameObject enemyHpBar, bool isBoss);
 	
 	void HitEnemy(HumanType tmpHeroType);
 	

@@ -166,7 +166,7 @@ namespace Tests
                 pool.TryGetNextObject(new Vector3(0, 4, 0), Quaternion.identity, out GameObject go);
                 flow.enemyHpBarPool.TryGetNextObject(Vector3.zero, Quaternion.identity, out GameObject bar);
                 IEnemy enemy = go.GetComponent<IEnemy>() ?? go.transform.GetChild(0).GetComponent<IEnemy>();
-                enemy.SetImfo((EnemyType)kind, go.transform.position, new Vector3(0, 3, 0), flow.castleTrans.position, 0.1f, 100, hp, 1, bar, false);
+                enemy.SetInfo((EnemyType)kind, go.transform.position, new Vector3(0, 3, 0), flow.castleTrans.position, 0.1f, 100, hp, 1, bar, false);
                 return enemy;
             }).ToArray();
         }
