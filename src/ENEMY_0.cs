@@ -291,7 +291,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
 
 
             // The fill can go below zero when hp drops past 0. Die then hides the bar.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
 
 
@@ -480,7 +480,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
                 hp -= SettingVar.heroStartDamage[heroType] + SettingVar.riseAttackUpgrade[heroType] * (heroLevel[heroType] - 1);
             }
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
 
 

@@ -245,7 +245,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
 
             // hp can fall below zero here, which gives a negative fill; Die runs on any hp at or
             // below zero.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
                 Die();
@@ -349,7 +349,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
             if (num < SettingVar.humanCount + 1)
                 hp -= SettingVar.heroStartDamage[num] + (SettingVar.riseAttackUpgrade[num] * (heroLevel[num] - 1));
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
                 Die();

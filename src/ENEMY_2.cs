@@ -295,7 +295,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 			}
 
             // Update HpBar Ratio
-			enemyHpBarFront.fillAmount = (float) hp / (float) maxHp;
+			enemyHpBarFront.fillAmount = (float) hp / maxHp;
 
 			if (hp <= 0)
 			{
@@ -471,7 +471,7 @@ public class ENEMY_2 : MonoBehaviour, IEnemy
 			}
 
 			// Update HpBar Ratio
-			enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+			enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
 			if (hp <= 0)
 			{

@@ -268,7 +268,7 @@ public class ENEMY_4 : MonoBehaviour, IEnemy {
 
 
             // hp can fall below zero here, since nothing clamps it before this ratio.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
             if (hp <= 0)
             {
 
@@ -396,7 +396,7 @@ public class ENEMY_4 : MonoBehaviour, IEnemy {
             }
 
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
             if (hp <= 0)
             {
 

@@ -266,7 +266,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
 
             // hp may go below zero, which gives a negative fill; Image clamps fillAmount to the
             // 0..1 range.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
             {
@@ -402,7 +402,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
                 hp -= (SettingVar.heroStartDamage[index] + (SettingVar.riseAttackUpgrade[index] * (heroLevel[index] - 1)));
             }
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
             {
