@@ -341,13 +341,13 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
                     break;
             }
 
-            int num = (int)tmpHeroType;
+            int heroType = (int)tmpHeroType;
             // Only hero types whose index is below humanCount + 1 deal stat damage; the index
             // reads heroStartDamage, riseAttackUpgrade and heroLevel. Level 1 adds no upgrade
             // bonus, so with a start damage of 10, an upgrade of 2 and level 4, the hit takes 10 +
             // 2 * 3 = 16 hp.
-            if (num < SettingVar.humanCount + 1)
-                hp -= SettingVar.heroStartDamage[num] + (SettingVar.riseAttackUpgrade[num] * (heroLevel[num] - 1));
+            if (heroType < SettingVar.humanCount + 1)
+                hp -= SettingVar.heroStartDamage[heroType] + (SettingVar.riseAttackUpgrade[heroType] * (heroLevel[heroType] - 1));
 
             enemyHpBarFront.fillAmount = (float)hp / maxHp;
 

@@ -366,12 +366,12 @@ public void HitEnemy(HumanType tmpHeroType)
 
 
         // The damage grows linearly with hero level, and level 1 gives the base damage. For
-        // example, base 10 and rise 2 at level 4 give 10 + 2*3 = 16. The bound keeps num within
-        // the range heroLevel was sized to in Awake.
-        var num = (int) tmpHeroType;
-        if (num < SettingVar.humanCount + 1)
+        // example, base 10 and rise 2 at level 4 give 10 + 2*3 = 16. The bound keeps heroType
+        // within the range heroLevel was sized to in Awake.
+        var heroType = (int) tmpHeroType;
+        if (heroType < SettingVar.humanCount + 1)
         {
-            hp -= SettingVar.heroStartDamage[num] + SettingVar.riseAttackUpgrade[num] * (heroLevel[num] - 1);
+            hp -= SettingVar.heroStartDamage[heroType] + SettingVar.riseAttackUpgrade[heroType] * (heroLevel[heroType] - 1);
         }
 
         enemyHpBarFront.fillAmount = (float) hp / maxHp;
