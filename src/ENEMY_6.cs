@@ -457,8 +457,8 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
     {
         if (!isDie)
         {
-            EnemyAttackShotStruct EnemyAttackShotStruct = new EnemyAttackShotStruct(trans.position, Vector3.down, enemyType, power, isBoss);
-            M_EventManager.Instance.PostNotification(EVENT_TYPE.SHOT_ENEMY_ATTACK, this, EnemyAttackShotStruct);
+            EnemyAttackShotStruct tmpEnemyAttackShotStruct = new EnemyAttackShotStruct(trans.position, Vector3.down, enemyType, power, isBoss);
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.SHOT_ENEMY_ATTACK, this, tmpEnemyAttackShotStruct);
             shotTimer = 0;
         }
     }
