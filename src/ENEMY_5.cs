@@ -539,15 +539,15 @@ private void OnTriggerEnter2D(Collider2D col)
 /// </summary>
 public void AdjustRotation(Transform obj)
 {
-    var dir = Camera.main.WorldToViewportPoint(obj.position);
-    if (dir.x < 0.0f)
+    var viewPos = Camera.main.WorldToViewportPoint(obj.position);
+    if (viewPos.x < 0.0f)
     {
         destination = new Vector3(Mathf.Abs(destination.x), destination.y);
 
         //방향 반대
     }
 
-    if (dir.x > 1.0f)
+    if (viewPos.x > 1.0f)
     {
         destination = new Vector3(-Mathf.Abs(destination.x), destination.y);
 
@@ -561,7 +561,7 @@ public void AdjustRotation(Transform obj)
         destination = new Vector3(destination.x, Mathf.Abs(destination.y));
     }
 
-    if (dir.y > 1.0f)
+    if (viewPos.y > 1.0f)
     {
         destination = new Vector3(destination.x, -Mathf.Abs(destination.y));
 
