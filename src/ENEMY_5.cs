@@ -408,8 +408,7 @@ private void Die()
     trans.DOKill(false);
     // Sinks one world unit below where it died over 0.5 s, then returns the object to the pool by
     // deactivating it.
-    var destination = new Vector3(trans.position.x, trans.position.y - 1).y;
-    trans.DOMoveY(destination, 0.5f).SetEase(Ease.InCubic)
+    trans.DOMoveY(new Vector3(trans.position.x, trans.position.y - 1).y, 0.5f).SetEase(Ease.InCubic)
         .OnStepComplete(() => { enemyHpBarTrans.gameObject.SetActive(false); })
         .OnComplete(() => { gameObject.SetActive(false); });
 
