@@ -620,10 +620,9 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
     private void ShieldColliderEnter()
     {
         isMovePossible = false;
-        // Despite the local's name, this pushes the enemy up by the shield distance, and movement
-        // resumes when the push ends.
-        Vector3 down = Vector3.up;
-        trans.DOMove(trans.position + SettingVar.itemShieldBack * down, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
+        // This pushes the enemy up by the shield distance, and movement resumes when the push
+        // ends.
+        trans.DOMove(trans.position + SettingVar.itemShieldBack * Vector3.up, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
         {
             isMovePossible = true;
         });
