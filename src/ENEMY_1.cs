@@ -68,7 +68,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
     float rightMax;
     Collider2D col;
     bool isNowTelMove;
-    bool isCompleInitTelPos;
+    bool isCompleteInitTelPos;
     bool isMovePossibleDamage = true;
     Animator damageEffectSword;
     Animator damageEffectHit;
@@ -437,10 +437,10 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
                 {
                     // The teleport area is computed once, on first arrival, after Camera.main is
                     // set up, and not on every frame.
-                    if (!isCompleInitTelPos)
+                    if (!isCompleteInitTelPos)
                     {
                         InitTelPos();
-                        isCompleInitTelPos = true;
+                        isCompleteInitTelPos = true;
                     }
 
                     // The timer holds while a teleport animation plays; TeleMove resets it
