@@ -291,7 +291,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
 
 
             // The fill can go below zero when hp drops past 0. Die then hides the bar.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
 
 
@@ -480,7 +480,7 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
                 hp -= SettingVar.heroStartDamage[heroType] + SettingVar.riseAttackUpgrade[heroType] * (heroLevel[heroType] - 1);
             }
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
 
 
@@ -620,10 +620,9 @@ public class ENEMY_0 : MonoBehaviour,IEnemy
     private void ShieldColliderEnter()
     {
         isMovePossible = false;
-        // Despite the local's name, this pushes the enemy up by the shield distance, and movement
-        // resumes when the push ends.
-        Vector3 down = Vector3.up;
-        trans.DOMove(trans.position + SettingVar.itemShieldBack * down, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
+        // This pushes the enemy up by the shield distance, and movement resumes when the push
+        // ends.
+        trans.DOMove(trans.position + SettingVar.itemShieldBack * Vector3.up, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
         {
             isMovePossible = true;
         });

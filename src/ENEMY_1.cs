@@ -68,7 +68,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
     float rightMax;
     Collider2D col;
     bool isNowTelMove;
-    bool isCompleInitTelPos;
+    bool isCompleteInitTelPos;
     bool isMovePossibleDamage = true;
     Animator damageEffectSword;
     Animator damageEffectHit;
@@ -245,7 +245,7 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
 
             // hp can fall below zero here, which gives a negative fill; Die runs on any hp at or
             // below zero.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
                 Die();
@@ -341,15 +341,15 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
                     break;
             }
 
-            int num = (int)tmpHeroType;
+            int heroType = (int)tmpHeroType;
             // Only hero types whose index is below humanCount + 1 deal stat damage; the index
             // reads heroStartDamage, riseAttackUpgrade and heroLevel. Level 1 adds no upgrade
             // bonus, so with a start damage of 10, an upgrade of 2 and level 4, the hit takes 10 +
             // 2 * 3 = 16 hp.
-            if (num < SettingVar.humanCount + 1)
-                hp -= SettingVar.heroStartDamage[num] + (SettingVar.riseAttackUpgrade[num] * (heroLevel[num] - 1));
+            if (heroType < SettingVar.humanCount + 1)
+                hp -= SettingVar.heroStartDamage[heroType] + (SettingVar.riseAttackUpgrade[heroType] * (heroLevel[heroType] - 1));
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
                 Die();
@@ -437,10 +437,10 @@ public class ENEMY_1 : MonoBehaviour, IEnemy
                 {
                     // The teleport area is computed once, on first arrival, after Camera.main is
                     // set up, and not on every frame.
-                    if (!isCompleInitTelPos)
+                    if (!isCompleteInitTelPos)
                     {
                         InitTelPos();
-                        isCompleInitTelPos = true;
+                        isCompleteInitTelPos = true;
                     }
 
                     // The timer holds while a teleport animation plays; TeleMove resets it

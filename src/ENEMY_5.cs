@@ -366,12 +366,12 @@ public void HitEnemy(HumanType tmpHeroType)
 
 
         // The damage grows linearly with hero level, and level 1 gives the base damage. For
-        // example, base 10 and rise 2 at level 4 give 10 + 2*3 = 16. The bound keeps num within
-        // the range heroLevel was sized to in Awake.
-        var num = (int) tmpHeroType;
-        if (num < SettingVar.humanCount + 1)
+        // example, base 10 and rise 2 at level 4 give 10 + 2*3 = 16. The bound keeps heroType
+        // within the range heroLevel was sized to in Awake.
+        var heroType = (int) tmpHeroType;
+        if (heroType < SettingVar.humanCount + 1)
         {
-            hp -= SettingVar.heroStartDamage[num] + SettingVar.riseAttackUpgrade[num] * (heroLevel[num] - 1);
+            hp -= SettingVar.heroStartDamage[heroType] + SettingVar.riseAttackUpgrade[heroType] * (heroLevel[heroType] - 1);
         }
 
         enemyHpBarFront.fillAmount = (float) hp / maxHp;
@@ -408,8 +408,7 @@ private void Die()
     trans.DOKill(false);
     // Sinks one world unit below where it died over 0.5 s, then returns the object to the pool by
     // deactivating it.
-    var destination = new Vector3(trans.position.x, trans.position.y - 1).y;
-    trans.DOMoveY(destination, 0.5f).SetEase(Ease.InCubic)
+    trans.DOMoveY(new Vector3(trans.position.x, trans.position.y - 1).y, 0.5f).SetEase(Ease.InCubic)
         .OnStepComplete(() => { enemyHpBarTrans.gameObject.SetActive(false); })
         .OnComplete(() => { gameObject.SetActive(false); });
 
@@ -539,15 +538,15 @@ private void OnTriggerEnter2D(Collider2D col)
 /// </summary>
 public void AdjustRotation(Transform obj)
 {
-    var dir = Camera.main.WorldToViewportPoint(obj.position);
-    if (dir.x < 0.0f)
+    var viewPos = Camera.main.WorldToViewportPoint(obj.position);
+    if (viewPos.x < 0.0f)
     {
         destination = new Vector3(Mathf.Abs(destination.x), destination.y);
 
         //방향 반대
     }
 
-    if (dir.x > 1.0f)
+    if (viewPos.x > 1.0f)
     {
         destination = new Vector3(-Mathf.Abs(destination.x), destination.y);
 
@@ -561,7 +560,7 @@ public void AdjustRotation(Transform obj)
         destination = new Vector3(destination.x, Mathf.Abs(destination.y));
     }
 
-    if (dir.y > 1.0f)
+    if (viewPos.y > 1.0f)
     {
         destination = new Vector3(destination.x, -Mathf.Abs(destination.y));
 

@@ -266,7 +266,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
 
             // hp may go below zero, which gives a negative fill; Image clamps fillAmount to the
             // 0..1 range.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
             {
@@ -402,7 +402,7 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
                 hp -= (SettingVar.heroStartDamage[index] + (SettingVar.riseAttackUpgrade[index] * (heroLevel[index] - 1)));
             }
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
             {
@@ -457,8 +457,8 @@ public class ENEMY_6 : MonoBehaviour, IEnemy {
     {
         if (!isDie)
         {
-            EnemyAttackShotStruct EnemyAttackShotStruct = new EnemyAttackShotStruct(trans.position, Vector3.down, enemyType, power, isBoss);
-            M_EventManager.Instance.PostNotification(EVENT_TYPE.SHOT_ENEMY_ATTACK, this, EnemyAttackShotStruct);
+            EnemyAttackShotStruct tmpEnemyAttackShotStruct = new EnemyAttackShotStruct(trans.position, Vector3.down, enemyType, power, isBoss);
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.SHOT_ENEMY_ATTACK, this, tmpEnemyAttackShotStruct);
             shotTimer = 0;
         }
     }
