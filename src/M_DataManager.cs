@@ -335,7 +335,7 @@ public class M_DataManager : MonoBehaviour, IEventListener
     #endregion
 
     /// <summary>
-    /// A stored isRevisit of false, set on first run or by SetFomat, wipes progress and writes the
+    /// A stored isRevisit of false, set on first run or by SetFormat, wipes progress and writes the
     /// defaults again before reading them back.
     /// </summary>
     void OnUserLoad()
@@ -357,13 +357,13 @@ public class M_DataManager : MonoBehaviour, IEventListener
     /// Clears only the revisit flag; the actual reset to defaults happens the next time OnUserLoad
     /// runs.
     /// </summary>
-    void SetFomat()
+    void SetFormat()
     {
         ObscuredPrefs.SetBool("isRevisit", false);
     }
 
     public void StartForce()
     {
-        SetFomat();
+        SetFormat();
     }
 }
