@@ -438,7 +438,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // Horizontal distance the wave dot moves per wave. With pivots 400 apart and waveCount 20
         // that is 20 units per wave. The fill per wave below is 1 / waveCount, e.g. 0.05.
         waveDotOneGap = (waveBarPivot2.position.x - waveBarPivot1.position.x) / SettingVar.waveCount;
-        waveGauseOneGap = 1f / SettingVar.waveCount;
+        waveGaugeOneGap = 1f / SettingVar.waveCount;
 
         FadeControl(true);
 
@@ -740,7 +740,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             // As in ClickStart, hard-mode stages (21 and up) are offset by 20 on the wave bar.
             int tmpBarStage = stage > 20 ? stage - 20 : stage;
             waveDot.transform.DOMoveX(waveBarFrontLeft + tmpBarStage * waveDotOneGap, 0.15f);
-            waveBarFront.DOFillAmount(waveGauseOneGap * tmpBarStage, 0.15f);
+            waveBarFront.DOFillAmount(waveGaugeOneGap * tmpBarStage, 0.15f);
 
             isPlaying = true;
             remainEnemyCount = 0;
@@ -2010,7 +2010,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
                 stage = 1;
 
                 waveDot.transform.DOMoveX(waveBarFrontLeft + (stage) * waveDotOneGap, 0);
-                waveBarFront.fillAmount = waveGauseOneGap * stage;
+                waveBarFront.fillAmount = waveGaugeOneGap * stage;
                 waveDotRemainText.text = remainEnemyCount.ToString() + " / " + SettingVar.waveEndEnemyCount[1].ToString();
             }
             else
@@ -2018,7 +2018,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
                 stage = 21;
 
                 waveDot.transform.DOMoveX(waveBarFrontLeft + (stage - 20) * waveDotOneGap, 0);
-                waveBarFront.fillAmount = waveGauseOneGap * (stage - 20);
+                waveBarFront.fillAmount = waveGaugeOneGap * (stage - 20);
                 waveDotRemainText.text = remainEnemyCount.ToString() + " / " + SettingVar.waveEndEnemyCount[21].ToString();
 
             }
@@ -2406,7 +2406,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     bool isClickDragonInHero = false;
 
     GameObject[] newObject;
-    bool isRestoreComple;
+    bool isRestoreComplete;
 
     public GameObject[] respawnIconList;
 
@@ -2457,7 +2457,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
 
     bool isPlaying;
 
-    float fisrtStageTextPosY = 0;
+    float firstStageTextPosY = 0;
 
     public Text coinText;
 
@@ -2502,7 +2502,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     public Transform waveDot;
     public Image waveBarFront;
 
-    float waveGauseOneGap;
+    float waveGaugeOneGap;
 
     public GameObject noOnePanel;
     public GameObject noOnePopUp;
