@@ -2255,7 +2255,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_DB_NOW_COIN, this, nowCoin);
         coinText.text = nowCoin.ToString();
 
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 2);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)GAME_STATE.IN_GAME);
     }
 
     #region Pause
@@ -2291,7 +2291,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // The scene change is posted only after the fade, which runs on unscaled time so it works
         // while paused.
         fadeImage.DOFade(1, 0.2f).SetUpdate(true).OnComplete(()
-            => M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 2));
+            => M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)GAME_STATE.IN_GAME));
     }
 
     public void ClickTitle()

@@ -289,7 +289,7 @@ public class M_SelectUIManager : MonoBehaviour {
     {
         fadeImage.gameObject.SetActive(true);
         // The scene change is posted only after the fade reaches full black.
-        fadeImage.DOFade(1, 0.5f).OnComplete(() => { M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, 2); });
+        fadeImage.DOFade(1, 0.5f).OnComplete(() => { M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, (int)EnumList.GAME_STATE.IN_GAME); });
     }
 
 
