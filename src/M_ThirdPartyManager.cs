@@ -278,7 +278,7 @@ public class M_ThirdPartyManager : MonoBehaviour
     {
     }
 
-    public void InterstitialLoadFail(IronSourceError a)
+    public void InterstitialLoadFail(IronSourceError error)
     {
 
     }
@@ -286,7 +286,7 @@ public class M_ThirdPartyManager : MonoBehaviour
     /// <summary>
     /// As after a close: the music stopped for the ad comes back, and a new interstitial is requested.
     /// </summary>
-    public void InterstitialShowFail(IronSourceError a)
+    public void InterstitialShowFail(IronSourceError error)
     {
         if (!M_DataManager.Instance.dbUser.isBGMMute)
         {
@@ -360,7 +360,7 @@ public class M_ThirdPartyManager : MonoBehaviour
     /// <summary>
     /// Music resumes and the reward event is posted when a reward is granted.
     /// </summary>
-    void RewardedVideoAdRewardedEvent(IronSourcePlacement aa)
+    void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         if (!M_DataManager.Instance.dbUser.isBGMMute)
         {
