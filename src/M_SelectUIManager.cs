@@ -171,7 +171,7 @@ public class M_SelectUIManager : MonoBehaviour {
     void CastRay() 
     {
         //Create a Vector2 to store mouse position
-        Vector2 mousePosition = (Vector2)UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector2 mousePosition = UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
         // Cast a ray at the mouse position.
         RaycastHit2D hit = Physics2D.Raycast(mousePosition, Vector2.zero, 0f);
