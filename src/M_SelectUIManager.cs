@@ -171,7 +171,7 @@ public class M_SelectUIManager : MonoBehaviour {
     void CastRay() 
     {
         //Create a Vector2 to store mouse position
-        Vector2 mousePosition = (Vector2)UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector2 mousePosition = UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
         // Cast a ray at the mouse position.
         RaycastHit2D hit = Physics2D.Raycast(mousePosition, Vector2.zero, 0f);
@@ -289,7 +289,7 @@ public class M_SelectUIManager : MonoBehaviour {
     {
         fadeImage.gameObject.SetActive(true);
         // The scene change is posted only after the fade reaches full black.
-        fadeImage.DOFade(1, 0.5f).OnComplete(() => { M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, 2); });
+        fadeImage.DOFade(1, 0.5f).OnComplete(() => { M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, (int)EnumList.GAME_STATE.IN_GAME); });
     }
 
 
