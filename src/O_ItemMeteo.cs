@@ -12,7 +12,7 @@ public class O_ItemMeteo : MonoBehaviour {
 	Vector3 floorPos;
 	float speed;
 
-	float explorePosY;
+	float explodePosY;
 
 	/// <summary>
 	/// Init
@@ -25,7 +25,7 @@ public class O_ItemMeteo : MonoBehaviour {
 		speed = SettingVar.allMeteoSpeed;
 
 		// Picks an explosion height between 40% and 70% of the screen height.
-		explorePosY = Camera.main.ViewportToWorldPoint (new Vector3 (0, Random.Range (0.4f, 0.7f), 0)).y;
+		explodePosY = Camera.main.ViewportToWorldPoint (new Vector3 (0, Random.Range (0.4f, 0.7f), 0)).y;
 	}
 
 	void Update() {
@@ -33,7 +33,7 @@ public class O_ItemMeteo : MonoBehaviour {
 
 		// Explodes once it falls below the chosen height; the explosion is posted 1.3 units above
 		// it.
-		if (trans.position.y < explorePosY) {
+		if (trans.position.y < explodePosY) {
 			M_SoundManager.Instance.item_meteor.Play ();
 			M_EventManager.Instance.PostNotification (EVENT_TYPE.SHAKE_CAMERA, this, 0.05f);
 			M_EventManager.Instance.PostNotification (EVENT_TYPE.CREATE_EXPLOSION_ITEM, this, trans.position + new Vector3(0, 1.3f, 0));

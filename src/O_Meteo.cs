@@ -13,7 +13,7 @@ public class O_Meteo : MonoBehaviour {
 	float speed;
 	public bool isNowPowerUp;
 
-	float explorePosY;
+	float explodePosY;
 
 	/// <summary>
 	/// Init
@@ -26,13 +26,13 @@ public class O_Meteo : MonoBehaviour {
 		speed = SettingVar.meteoSpeed;
 
 		// Explosion height is random between 40% and 70% of the screen.
-		explorePosY = Camera.main.ViewportToWorldPoint (new Vector3 (0, Random.Range (0.4f, 0.7f), 0)).y;
+		explodePosY = Camera.main.ViewportToWorldPoint (new Vector3 (0, Random.Range (0.4f, 0.7f), 0)).y;
 	}
 
 	void Update() {
 		trans.position += Vector3.down * speed * Time.deltaTime;
 
-		if (trans.position.y < explorePosY) {
+		if (trans.position.y < explodePosY) {
 			M_SoundManager.Instance.item_meteor.Play ();
 			M_EventManager.Instance.PostNotification (EVENT_TYPE.SHAKE_CAMERA, this, 0.05f);
 			// Posts the hero explosion 1.3 units above where it fell.
