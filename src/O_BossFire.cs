@@ -11,19 +11,19 @@ using System.Linq;
 public class O_BossFire : MonoBehaviour {
     float coolTime;
     Coroutine initCor;
-    SpriteRenderer warmingRenderer;
-    Transform warmingTrans, fireTrans;
+    SpriteRenderer warningRenderer;
+    Transform warningTrans, fireTrans;
     /// <summary>
     /// Maps each hero collider inside the zone to the seconds elapsed since it was last hit.
     /// </summary>
     Dictionary<Collider2D, float> enemyList = new Dictionary<Collider2D, float>();
     void Awake() {
         coolTime = SettingVar.itemFireAttackCoolTime;
-        warmingTrans = transform.parent;
-        warmingRenderer = warmingTrans.GetComponent<SpriteRenderer>();
+        warningTrans = transform.parent;
+        warningRenderer = warningTrans.GetComponent<SpriteRenderer>();
         fireTrans = transform;
         // A zero-duration tween applies the scale at once, so both sprites start hidden.
-        warmingTrans.DOScale(0f, 0f);
+        warningTrans.DOScale(0f, 0f);
         fireTrans.DOScale(0f, 0f);
     }
     public void OnTriggerExit2D(Collider2D col) {
@@ -59,9 +59,9 @@ public class O_BossFire : MonoBehaviour {
     /// Resets scales and the warning sprite so the next enable replays the full warning.
     /// </summary>
     void OnDisable() {
-        warmingTrans.DOScale(0f, 0f);
+        warningTrans.DOScale(0f, 0f);
         fireTrans.DOScale(0f, 0f);
-        warmingRenderer.enabled = true;
+        warningRenderer.enabled = true;
         if (initCor != null)
             StopCoroutine(initCor);
     }
@@ -69,27 +69,27 @@ public class O_BossFire : MonoBehaviour {
     /// Three pulse cycles of 0.8 s plus 0.4 s give 2.8 s of warning before the fire appears.
     /// </summary>
     public IEnumerator Enable() {
-        warmingTrans.DOScale(1f, 0.2f);
-        warmingRenderer.DOFade(0.8f, 0f);
+        warningTrans.DOScale(1f, 0.2f);
+        warningRenderer.DOFade(0.8f, 0f);
         M_SoundManager.Instance.bossWarn.Play();
         yield return new WaitForSeconds(0.4f);
-        warmingRenderer.DOFade(0.3f, 0.4f);
+        warningRenderer.DOFade(0.3f, 0.4f);
         yield return new WaitForSeconds(0.4f);
         M_SoundManager.Instance.bossWarn.Play();
-        warmingRenderer.DOFade(0.8f, 0.4f);
+        warningRenderer.DOFade(0.8f, 0.4f);
         yield return new WaitForSeconds(0.4f);
-        warmingRenderer.DOFade(0.3f, 0.4f);
-        yield return new WaitForSeconds(0.4f);
-        M_SoundManager.Instance.bossWarn.Play();
-        warmingRenderer.DOFade(0.8f, 0.4f);
-        yield return new WaitForSeconds(0.4f);
-        warmingRenderer.DOFade(0.3f, 0.4f);
+        warningRenderer.DOFade(0.3f, 0.4f);
         yield return new WaitForSeconds(0.4f);
         M_SoundManager.Instance.bossWarn.Play();
-        warmingRenderer.DOFade(0.8f, 0.4f);
+        warningRenderer.DOFade(0.8f, 0.4f);
+        yield return new WaitForSeconds(0.4f);
+        warningRenderer.DOFade(0.3f, 0.4f);
+        yield return new WaitForSeconds(0.4f);
+        M_SoundManager.Instance.bossWarn.Play();
+        warningRenderer.DOFade(0.8f, 0.4f);
         yield return new WaitForSeconds(0.4f);
         M_SoundManager.Instance.bossAttack.Play();
-        warmingRenderer.enabled = false;
+        warningRenderer.enabled = false;
         fireTrans.gameObject.SetActive(true);
         fireTrans.DOScale(1f, 0.2f);
         yield return new WaitForSeconds(SettingVar.bossFireActiveTime);
