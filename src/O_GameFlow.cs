@@ -422,14 +422,14 @@ public class O_GameFlow : MonoBehaviour
                     out nowCreateEnemy);
                 // The stopping point is 40% to 80% of the spawn-to-castle distance straight down
                 // from the spawn point.
-                float tmpDistans2 = Vector3.Distance(tmpInitPos,
+                float tmpDistance2 = Vector3.Distance(tmpInitPos,
                     castleTrans.position);
                 nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
                     EnemyType.ENEMY_01_MIDDLE_LONG,
                     tmpInitPos,
                     tmpInitPos + Vector3.down *
-                    Random.Range(tmpDistans2 * .4f,
-                        tmpDistans2 * .8f)
+                    Random.Range(tmpDistance2 * .4f,
+                        tmpDistance2 * .8f)
                     , castleTrans.position
                    , 1f, 1f,
                     CalculateHp(2) * 10, CalculateAttack(1) * 2, nowHpBar, true);
@@ -441,13 +441,13 @@ public class O_GameFlow : MonoBehaviour
                     out nowHpBar);
                 enemyPool2.TryGetNextObject(baseInitPos, Quaternion.identity,
                     out nowCreateEnemy);
-                float tmpDistans3 = Vector3.Distance(tmpInitPos,
+                float tmpDistance3 = Vector3.Distance(tmpInitPos,
                     castleTrans.position);
                 nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
                     EnemyType.ENEMY_02_MIDDLE_RARE,
                     tmpInitPos,
-                    tmpInitPos + Vector3.down * Random.Range(tmpDistans3 * .4f,
-                        tmpDistans3 * .8f), castleTrans.position,
+                    tmpInitPos + Vector3.down * Random.Range(tmpDistance3 * .4f,
+                        tmpDistance3 * .8f), castleTrans.position,
                     4f, 1.25f,
                     CalculateHp(3) * 10, CalculateAttack(3) * 2, nowHpBar, true);
                 enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
@@ -459,13 +459,13 @@ public class O_GameFlow : MonoBehaviour
                     out nowHpBar);
                 enemyPool4.TryGetNextObject(baseInitPos, Quaternion.identity,
                     out nowCreateEnemy);
-                float tmpDistans4 = Vector3.Distance(tmpInitPos,
+                float tmpDistance4 = Vector3.Distance(tmpInitPos,
                     castleTrans.position);
                 nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
                     EnemyType.ENEMY_04_TOP_LONG,
                     tmpInitPos,
-                    tmpInitPos + Vector3.down * Random.Range(tmpDistans4 * .4f,
-                        tmpDistans4 * .8f), castleTrans.position, 1f, 2.5f,
+                    tmpInitPos + Vector3.down * Random.Range(tmpDistance4 * .4f,
+                        tmpDistance4 * .8f), castleTrans.position, 1f, 2.5f,
                     CalculateHp(1) * 10, CalculateAttack(1) * 2, nowHpBar, true);
                 enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
                 break;
@@ -727,13 +727,13 @@ public class O_GameFlow : MonoBehaviour
 
                     enemyPool1.TryGetNextObject(baseInitPos, Quaternion.identity,
                         out nowCreateEnemy);
-                    float tmpDistans = Vector3.Distance(tmpInitPos,
+                    float tmpDistance = Vector3.Distance(tmpInitPos,
                         castleTrans.position);
                     nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
                         EnemyType.ENEMY_01_MIDDLE_LONG,
                         tmpInitPos,
-                        tmpInitPos + Vector3.down * Random.Range(tmpDistans * .4f,
-                            tmpDistans * .8f)
+                        tmpInitPos + Vector3.down * Random.Range(tmpDistance * .4f,
+                            tmpDistance * .8f)
                         , castleTrans.position
                         , 1f, 0.5f, CalculateHp(2), CalculateAttack(1), nowHpBar, false);
                     enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
@@ -746,13 +746,13 @@ public class O_GameFlow : MonoBehaviour
 
                     enemyPool2.TryGetNextObject(baseInitPos, Quaternion.identity,
                         out nowCreateEnemy);
-                    float tmpDistans2 = Vector3.Distance(tmpInitPos,
+                    float tmpDistance2 = Vector3.Distance(tmpInitPos,
                         castleTrans.position);
                     nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
                         EnemyType.ENEMY_02_MIDDLE_RARE,
                         tmpInitPos,
-                        tmpInitPos + Vector3.down * Random.Range(tmpDistans2 * .4f,
-                            tmpDistans2 * .8f), castleTrans.position,
+                        tmpInitPos + Vector3.down * Random.Range(tmpDistance2 * .4f,
+                            tmpDistance2 * .8f), castleTrans.position,
                         4, 1.25f,
                         CalculateHp(3), CalculateAttack(3), nowHpBar, false);
                     enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
@@ -801,13 +801,13 @@ public class O_GameFlow : MonoBehaviour
 
                     enemyPool4.TryGetNextObject(baseInitPos, Quaternion.identity,
                         out nowCreateEnemy);
-                    float tmpDistans3 = Vector3.Distance(tmpInitPos,
+                    float tmpDistance3 = Vector3.Distance(tmpInitPos,
                         castleTrans.position);
                     nowCreateEnemy.GetComponent<IEnemy>().SetImfo(
                         EnemyType.ENEMY_04_TOP_LONG,
                         tmpInitPos,
-                        tmpInitPos + Vector3.down * Random.Range(tmpDistans3 * .4f,
-                            tmpDistans3 * .8f), castleTrans.position, 1, 1.5f,
+                        tmpInitPos + Vector3.down * Random.Range(tmpDistance3 * .4f,
+                            tmpDistance3 * .8f), castleTrans.position, 1, 1.5f,
                         CalculateHp(1), CalculateAttack(1), nowHpBar, false);
                     enemyList.Add(nowCreateEnemy.transform.GetComponent<IEnemy>());
                     yield return new WaitForSeconds(respawnTime);
