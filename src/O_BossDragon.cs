@@ -439,7 +439,7 @@ public class O_BossDragon : MonoBehaviour, IEnemy
             }
 
             // hp can go below zero; Image clamps fillAmount to the range 0 to 1.
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
             {
@@ -496,7 +496,7 @@ public class O_BossDragon : MonoBehaviour, IEnemy
                 hp -= SettingVar.heroStartDamage[tmpI] + SettingVar.riseAttackUpgrade[tmpI] * (heroLevel[tmpI] - 1);
             }
 
-            enemyHpBarFront.fillAmount = (float)hp / (float)maxHp;
+            enemyHpBarFront.fillAmount = (float)hp / maxHp;
 
             if (hp <= 0)
             {

@@ -109,7 +109,7 @@ public class O_Castle : MonoBehaviour {
         hpGaugeValue = hpGaugeMax;
         // The inverse is cached so the fill is a multiplication; for example, 500 max HP gives
         // 0.002, and 250 HP fills 0.5.
-        hpGaugeRate = 1f / (float)hpGaugeMax;
+        hpGaugeRate = 1f / hpGaugeMax;
         // HP is set before the delay, so hits during the intro already count.
         yield return new WaitForSeconds(SettingVar.gameStartShowTime);
         hpGaugeBackObject.SetActive(true);

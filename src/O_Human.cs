@@ -81,7 +81,7 @@ public class O_Human : MonoBehaviour, IHuman {
 			heroHpBarFront.fillAmount = tmpHp;
 		} else {
 			hp = tmpHp;
-			heroHpBarFront.fillAmount = (float)hp / (float)maxHp;
+			heroHpBarFront.fillAmount = (float)hp / maxHp;
 		}
 
 		heroHpBarTrans.position = Camera.main.WorldToScreenPoint (trans.position + hpPos);
@@ -96,7 +96,7 @@ public class O_Human : MonoBehaviour, IHuman {
 		}
 
 		hp -= damage;
-		heroHpBarFront.fillAmount = (float)hp / (float)maxHp;
+		heroHpBarFront.fillAmount = (float)hp / maxHp;
 
 		if (hp <= 0) {
 			if (dragonBodyIndex == -1) {
