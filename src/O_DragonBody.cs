@@ -57,7 +57,7 @@ public class O_DragonBody : MonoBehaviour {
         Time.timeScale = 0f;
         DOTween.Kill(tmpHero);
         tmpHero.transform.up = Vector3.up;
-        var tmpSeq =  tmpHero.DOLocalJump(heroFirstPos, 1.5f, 1, 0.5f).SetUpdate(true);
+        tmpHero.DOLocalJump(heroFirstPos, 1.5f, 1, 0.5f).SetUpdate(true);
         yield return new WaitForSecondsRealtime(0.5f);
         Time.timeScale = 1f;
         // Once seated, the rider aligns with the dragon's up direction.

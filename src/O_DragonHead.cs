@@ -18,10 +18,9 @@ public class O_DragonHead : MonoBehaviour {
 		if(col.tag.Equals("Horse")){
 			M_SoundManager.Instance.hero_ride.Play();
 			O_Horse horse = col.GetComponent<O_Horse>();
-			int style = (int)horse.type;
 			// Child index 1 of the horse is used as the riding point, so the horse's child order
 			// must keep it second.
-			dragon.RideHero(style,col.transform.GetChild(1).position,horse);
+			dragon.RideHero((int)horse.type,col.transform.GetChild(1).position,horse);
 		}
 	}
 }

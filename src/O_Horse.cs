@@ -61,8 +61,7 @@ public class O_Horse : MonoBehaviour {
 
 		// Types above HORSE select a rider child whose index equals the enum value.
 		if (type > HumanType.HORSE) {
-			Transform tmpTrans = trans.GetChild ((int)type);
-			tmpTrans.gameObject.SetActive (true);
+			trans.GetChild ((int)type).gameObject.SetActive (true);
 
 			nowHero = trans.GetChild ((int)type).GetComponent<IHuman> ();
 			nowHero.SetHpBar (tmpNowHpBar, 1, true);
